@@ -54,7 +54,7 @@ namespace BrateRel.Shared.Core
         protected static void SafeDispose(
             [NotNull] log4net.ILog logger,
             [CanBeNull] IDisposable toDispose,
-            [CanBeNull] string itemName,
+            [CanBeNull] string itemName = null,
             object formatArg1 = null,
             object formatArg2 = null,
             object formatArg3 = null,

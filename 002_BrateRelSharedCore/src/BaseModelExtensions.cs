@@ -15,7 +15,7 @@ namespace BrateRel.Shared.Core
     {
         [ContractAnnotation("model:null => halt")]
         public static TModel IsNotNull<TModel>(this TModel model, string message)
-            where TModel : BaseModel
+            where TModel : class
         {
             Guard.IsNotNull(model, nameof(model), message);
             return model;

@@ -20,6 +20,12 @@ namespace BrateRel.Shared.Core
             return source ?? Array.Empty<TItem>();
         }
 
+        [NotNull]
+        public static IEnumerable<TItem> EmptyIfNull<TItem>([CanBeNull] this IEnumerable<TItem> source)
+        {
+            return source ?? Array.Empty<TItem>();
+        }
+
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         [ContractAnnotation("items:null => true")]
         public static bool IsNullOrEmpty<T>(
@@ -27,6 +33,21 @@ namespace BrateRel.Shared.Core
         )
         {
             return items == null || items.Count == 0;
+        }
+
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        [ContractAnnotation("items:null => false")]
+        public static bool IsNotNullOrEmpty<T>([NoEnumeration] [CanBeNull] this ICollection<T> items)
+        {
+            return !items.IsNullOrEmpty();
+        }
+
+        public static void ForEach<TItem>([NotNull] this IEnumerable<TItem> items, [NotNull] Action<TItem> action)
+        {
+            foreach (TItem item in items)
+            {
+                action(item);
+            }
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]

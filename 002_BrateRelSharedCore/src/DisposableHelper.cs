@@ -27,9 +27,9 @@ namespace BrateRel.Shared.Core
         /// <param name="callerSourceFile">Implicitly collects calling file</param>
         /// <param name="callerLine">Implicitly collects calling line</param>
         [StringFormatMethod("itemName")]
-        public static void SafeDispose([NotNull] ILog logger,
+        public static void SafeDispose([NotNull] this ILog logger,
                                        [CanBeNull] IDisposable toDispose,
-                                       [CanBeNull] string itemName,
+                                       [CanBeNull] string itemName = null,
                                        object formatArg1 = null,
                                        object formatArg2 = null,
                                        object formatArg3 = null,

@@ -221,7 +221,7 @@ namespace BrateRel.Shared.Core
         /// <exception cref="ArgumentNullException">If value == null.</exception>
         [ContractAnnotation("value:null => halt")]
         [StringFormatMethod("formatMessage")]
-        public static void IsNotNull<T>([NoEnumeration]T value, string paramName, string formatMessage = null,
+        public static void IsNotNull<T>([NoEnumeration]T value, [CallerArgumentExpression(nameof(value))] string paramName = null, string formatMessage = null,
                                         object formatArg1 = null, object formatArg2 = null, object formatArg3 = null,
                                         object formatArg4 = null, object formatArg5 = null, object formatArg6 = null,
                                         [CallerMemberName] string caller = null,
@@ -342,7 +342,7 @@ namespace BrateRel.Shared.Core
         /// <exception cref="ArgumentNullException">If <paramref name="value"/> == null.</exception>
         [ContractAnnotation("value:null => halt")]
         [StringFormatMethod("formatMessage")]
-        public static void IsNotNull<T>(T? value, string paramName, string formatMessage = null,
+        public static void IsNotNull<T>(T? value, [CallerArgumentExpression(nameof(value))] string paramName = null, string formatMessage = null,
                                         object formatArg1 = null, object formatArg2 = null, object formatArg3 = null,
                                         object formatArg4 = null, object formatArg5 = null, object formatArg6 = null,
                                         [CallerMemberName] string caller = null,
@@ -818,7 +818,7 @@ namespace BrateRel.Shared.Core
         [ContractAnnotation("value:null => halt")]
         [StringFormatMethod("message")]
         public static void IsNotNullOrWhiteSpace(string value,
-                                                 string paramName, string message = null,
+                                                 [CallerArgumentExpression(nameof(value))] string paramName = null, string message = null,
                                                  object formatArg1 = null, object formatArg2 = null, object formatArg3 = null,
                                                  [CallerMemberName] string caller = null,
                                                  [CallerFilePath] string callerSourceFile = null,
@@ -961,7 +961,7 @@ namespace BrateRel.Shared.Core
         /// <exception cref="System.InvalidOperationException">When <paramref name="condition"/> is true.</exception>
         [ContractAnnotation("condition:true => halt")]
         [StringFormatMethod("message")]
-        public static void IsFalse(bool condition, string message = null,
+        public static void IsFalse(this bool condition, string message = null,
                                    object formatArg1 = null, object formatArg2 = null, object formatArg3 = null,
                                    [CallerMemberName] string caller = null,
                                    [CallerFilePath] string callerSourceFile = null,
@@ -1185,7 +1185,7 @@ namespace BrateRel.Shared.Core
         /// <param name="callerLine">   The line number of the calling method in the source code file. This is automatically filled in by the complier.</param>
         [StringFormatMethod("message")]
         public static void IsGreaterThan<T>(T value, T minValue,
-                                            string paramName, string message = null,
+                                            [CallerArgumentExpression(nameof(value))] string paramName = null, string message = null,
                                             object formatArg1 = null, object formatArg2 = null, object formatArg3 = null,
                                             object formatArg4 = null, object formatArg5 = null, object formatArg6 = null,
                                             [CallerMemberName] string caller = null,
@@ -1240,7 +1240,7 @@ namespace BrateRel.Shared.Core
         /// <param name="callerSourceFile">The source code file path of the calling method. This is automatically filled in by the complier.</param>
         /// <param name="callerLine">   The line number of the calling method in the source code file. This is automatically filled in by the complier.</param>
         public static void IsGreaterThanOrEqualTo<T>(T value, T minValue,
-                                                     string paramName,
+                                                     [CallerArgumentExpression(nameof(value))] string paramName = null,
                                                      [CallerMemberName] string caller = null,
                                                      [CallerFilePath] string callerSourceFile = null,
                                                      [CallerLineNumber] int callerLine = -1)
@@ -1281,7 +1281,7 @@ namespace BrateRel.Shared.Core
         /// <param name="callerSourceFile">The source code file path of the calling method. This is automatically filled in by the complier.</param>
         /// <param name="callerLine">   The line number of the calling method in the source code file. This is automatically filled in by the complier.</param>
         public static void IsWithinInclusiveRange<T>(T value, T minValue, T maxValue,
-                                             string paramName,
+                                             [CallerArgumentExpression(nameof(value))] string paramName = null,
                                              [CallerMemberName] string caller = null,
                                              [CallerFilePath] string callerSourceFile = null,
                                              [CallerLineNumber] int callerLine = -1)

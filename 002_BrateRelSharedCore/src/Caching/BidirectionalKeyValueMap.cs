@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using BrateRel.Shared.Core.Attributes;
+using NotNullAttribute = BrateRel.Shared.Core.Attributes.NotNullAttribute;
 
 namespace BrateRel.Shared.Core.Caching
 {

@@ -1,0 +1,13 @@
+using System;
+
+namespace BrateRel.Shared.Core.Threading
+{
+    /// <summary>
+    /// A lock could not be taken within its allowed time.
+    /// </summary>
+    [Serializable]
+    public class DeadLockException : Exception
+    {
+        public DeadLockException(string message) : base(message) { }
+    }
+}
