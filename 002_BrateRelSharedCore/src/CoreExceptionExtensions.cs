@@ -5,6 +5,8 @@ namespace BrateRel.Shared.Core
 {
     public static class CoreExceptionExtensions
     {
+        public static bool IsOperationCanceledException(this Exception exception) => exception is OperationCanceledException;
+
         public static bool IsOperationCanceledOrObjectDisposedException(this Exception exception) =>
             exception is OperationCanceledException || exception is ObjectDisposedException;
 

@@ -35,6 +35,14 @@ namespace BrateRel.Shared.Core
     {
     }
 
+    /// <summary>
+    /// A clone typed as the class itself.
+    /// </summary>
+    public interface IConcreteCloneable<out T> : ICloneable
+    {
+        T ConcreteClone();
+    }
+
     public interface IReadOnlyObject
     {
         bool IsReadOnly { get; }

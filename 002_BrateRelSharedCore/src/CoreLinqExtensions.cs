@@ -228,5 +228,14 @@ namespace BrateRel.Shared.Core
          Guard.IsNotNull(searchFunction, nameof(searchFunction));
          return !source.Any(searchFunction);
       }
+
+      /// <summary>
+      /// The first item whose key is the largest, or default for an empty source.
+      /// </summary>
+      public static TItem FirstMaxByOrDefault<TItem, TKey>([NotNull] this IEnumerable<TItem> source, [NotNull] Func<TItem, TKey> keySelector)
+      {
+         Guard.IsNotNull(keySelector, nameof(keySelector));
+         return source.MaxBy(keySelector);
+      }
    }
 }

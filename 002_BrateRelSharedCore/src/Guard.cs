@@ -817,7 +817,7 @@ namespace BrateRel.Shared.Core
         /// <exception cref="System.ArgumentNullException">When <paramref name="value"/> is null or whitespace.</exception>
         [ContractAnnotation("value:null => halt")]
         [StringFormatMethod("message")]
-        public static void IsNotNullOrWhiteSpace(string value,
+        public static void IsNotNullOrWhiteSpace(this string value,
                                                  [CallerArgumentExpression(nameof(value))] string paramName = null, string message = null,
                                                  object formatArg1 = null, object formatArg2 = null, object formatArg3 = null,
                                                  [CallerMemberName] string caller = null,
@@ -908,7 +908,7 @@ namespace BrateRel.Shared.Core
         /// <exception cref="System.InvalidOperationException">When <paramref name="condition"/> is false.</exception>
         [ContractAnnotation("condition:false => halt")]
         [StringFormatMethod("message")]
-        public static void IsTrue(bool condition, string message = null,
+        public static void IsTrue(this bool condition, string message = null,
                                   object formatArg1 = null, object formatArg2 = null, object formatArg3 = null,
                                   [CallerMemberName] string caller = null,
                                   [CallerFilePath] string callerSourceFile = null,
@@ -1006,7 +1006,7 @@ namespace BrateRel.Shared.Core
         /// <param name="callerLine">   The line number of the calling method in the source code file. This is automatically filled in by the complier.</param>
         /// <exception cref="ObjectDisposedException">When object is already disposed.</exception>
         [ContractAnnotation("disposable:null => halt")]
-        public static void IsNotDisposed<T>(T disposable,
+        public static void IsNotDisposed<T>(this T disposable,
                                             [CallerMemberName] string caller = null,
                                             [CallerFilePath] string callerSourceFile = null,
                                             [CallerLineNumber] int callerLine = -1)
@@ -1184,7 +1184,7 @@ namespace BrateRel.Shared.Core
         /// <param name="callerSourceFile">The source code file path of the calling method. This is automatically filled in by the complier.</param>
         /// <param name="callerLine">   The line number of the calling method in the source code file. This is automatically filled in by the complier.</param>
         [StringFormatMethod("message")]
-        public static void IsGreaterThan<T>(T value, T minValue,
+        public static void IsGreaterThan<T>(this T value, T minValue,
                                             [CallerArgumentExpression(nameof(value))] string paramName = null, string message = null,
                                             object formatArg1 = null, object formatArg2 = null, object formatArg3 = null,
                                             object formatArg4 = null, object formatArg5 = null, object formatArg6 = null,

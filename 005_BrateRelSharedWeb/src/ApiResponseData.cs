@@ -1,8 +1,8 @@
 namespace BrateRel.Shared.Web
 {
     using System.Net;
-    using SelnoRix.WebPlatform.Services.Contracts;
-    using SelnoRix.WebPlatform.Services.Contracts.Errors;
+    using global::SelnoRix.WebPlatform.Services.Contracts;
+    using global::SelnoRix.WebPlatform.Services.Contracts.Errors;
     using BrateRel.Shared.Core;
     using BrateRel.Shared.Core.Attributes;
     
@@ -29,7 +29,7 @@ namespace BrateRel.Shared.Web
             {
                 return ErrorContract != null
                        && ErrorContract.IsError
-                       && ErrorContract.OAuthTwoErrorCode == OAuthTwoErrorCode.AAuthTokenRequired
+                       && ErrorContract.OAuthTwoErrorCode == OAuthTwoErrorCode.InvalidToken
                        && ErrorContract.HttpStatusCode == (int)HttpStatusCode.Unauthorized;
             }
         }
@@ -71,7 +71,7 @@ namespace BrateRel.Shared.Web
         {
             get
             {
-                return ErrorContract?.OAuthTwoErrorCode ?? OAuthTwoErrorCode.Unspecified;
+                return ErrorContract?.OAuthTwoErrorCode ?? OAuthTwoErrorCode.None;
             }
         }
 

@@ -3,8 +3,8 @@ namespace BrateRel.Shared.Web
     using System;
     using System.Net;
     using System.Runtime.Serialization;
-    using SelnoRix.WebPlatform.Services.Contracts;
-    using SelnoRix.WebPlatform.Services.Contracts.Errors;
+    using global::SelnoRix.WebPlatform.Services.Contracts;
+    using global::SelnoRix.WebPlatform.Services.Contracts.Errors;
     using BrateRel.Shared.Core;
     using BrateRel.Shared.Core.Attributes;
     using Newtonsoft.Json;

@@ -7,7 +7,7 @@ namespace BrateRel.Shared.Web
     using System.Net;
     using System.Net.Http.Headers;
     using System.Reflection;
-    using SelnoRix.WebPlatform.Services.Contracts;
+    using global::SelnoRix.WebPlatform.Services.Contracts;
     using BrateRel.Shared.Core;
     using log4net;
 

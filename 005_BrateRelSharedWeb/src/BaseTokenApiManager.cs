@@ -318,7 +318,7 @@ namespace BrateRel.Shared.Web
                 // Any other state that is not NotAuthenticated falls through, resets to
                 // NotAuthenticated and throws, so later calls fail the state guards until
                 // re-authentication.
-                if (CurrentState == BaseTokenApiManager.State.Authenticated)
+                if (CurrentState == BaseTokenApiManager.State.Readable)
                 {
                     if (BearerToken.IsValid)
                     {

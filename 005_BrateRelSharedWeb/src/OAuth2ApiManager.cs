@@ -9,16 +9,17 @@ namespace BrateRel.Shared.Web
     using System.Text;
     using System.Threading;
     using System.Threading.Tasks;
-    using SelnoRix.WebPlatform.Services.Contracts;
-    using SelnoRix.WebPlatform.Services.Contracts.Errors;
-    using SelnoRix.WebPlatform.Services.Contracts.OpenId;
-    using SelnoRix.WebPlatform.Services.Contracts.Security;
+    using global::SelnoRix.WebPlatform.Services.Contracts;
+    using global::SelnoRix.WebPlatform.Services.Contracts.Errors;
+    using global::SelnoRix.WebPlatform.Services.Contracts.OpenId;
+    using global::SelnoRix.WebPlatform.Services.Contracts.Security;
     using BrateRel.Shared.Core;
     using BrateRel.Shared.Core.Attributes;
     using BrateRel.Shared.Core.Threading;
     using BrateRel.Shared.Web.OAuth2;
     using log4net;
     using Newtonsoft.Json;
+    using State = BrateRel.Shared.Web.BaseTokenApiManager.State;
 
     /// <summary>
     ///     OAuth 2 API manager.
@@ -776,7 +777,7 @@ namespace BrateRel.Shared.Web
                     break;
 
                 default:
-                    errorCode = OAuthTwoErrorCode.Undefined;
+                    errorCode = OAuthTwoErrorCode.None;
                     break;
             }
 

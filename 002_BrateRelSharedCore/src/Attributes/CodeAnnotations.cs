@@ -32,6 +32,18 @@ namespace BrateRel.Shared.Core.Attributes
     [AttributeUsage(AttributeTargets.Property)]
     public sealed class SecurePropertyAttribute : Attribute { }
 
+    /// <summary>
+    /// Marks a property that is bookkeeping beside the model's data, not part of it.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class BookkeepingAttribute : Attribute { }
+
+    /// <summary>
+    /// Marks the enum value used when nothing is installed.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class NonInstalledValueAttribute : Attribute { }
+
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class ContractAnnotationAttribute : Attribute
     {

@@ -102,6 +102,11 @@ namespace BrateRel.Shared.Core.Threading
         public enum ConcurrencyErrorType : uint
         {
             /// <summary>
+            /// No error type; its complement stands for every type.
+            /// </summary>
+            None                       = 0u,
+
+            /// <summary>
             /// The cancellation token was canceled or a service-specific callback indicates cancellation.
             /// </summary>
             ServerError                  = 1u,

@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using BrateRel.Shared.Core.Exceptions;
 
 namespace BrateRel.Shared.Core.Threading;
 

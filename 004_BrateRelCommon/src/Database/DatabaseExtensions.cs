@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using BrateRel.Shared.Core;
 using BrateRel.Shared.Core.Attributes;
+using NotNullAttribute = BrateRel.Shared.Core.Attributes.NotNullAttribute;
 
 namespace BrateRel.Common.Database
 {

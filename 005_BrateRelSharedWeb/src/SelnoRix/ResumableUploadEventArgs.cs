@@ -1,5 +1,6 @@
 using SelnoRix.WebPlatform.Services.Contracts;
 using BrateRel.Shared.Core;
+using BrateRel.Shared.Core.Events;
 using BrateRel.Shared.Core.Attributes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

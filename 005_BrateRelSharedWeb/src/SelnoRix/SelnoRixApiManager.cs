@@ -7,6 +7,7 @@ using SelnoRix.WebPlatform.Services.Contracts.Security;
 using BrateRel.Shared.Core;
 using BrateRel.Shared.Core.Threading;
 using BrateRel.Shared.Web.OAuth2;
+using State = BrateRel.Shared.Web.BaseTokenApiManager.State;
 using log4net;
 using System;
 using System.Collections.Generic;

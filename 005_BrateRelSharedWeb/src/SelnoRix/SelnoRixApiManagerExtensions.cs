@@ -13,23 +13,24 @@ namespace BrateRel.Shared.Web.SelnoRix
     using System.Threading.Tasks;
     using System.Web;
 
-    using SelnoRix.WebPlatform.Services.Contracts;
-    using SelnoRix.WebPlatform.Services.Contracts.Accounts;
-    using SelnoRix.WebPlatform.Services.Contracts.Agronomic.Transfer;
-    using SelnoRix.WebPlatform.Services.Contracts.CloudSync;
-    using SelnoRix.WebPlatform.Services.Contracts.Contacts;
-    using SelnoRix.WebPlatform.Services.Contracts.Diagnostic;
-    using SelnoRix.WebPlatform.Services.Contracts.DisplaySync;
-    using SelnoRix.WebPlatform.Services.Contracts.Errors;
-    using SelnoRix.WebPlatform.Services.Contracts.FileRelay;
-    using SelnoRix.WebPlatform.Services.Contracts.RealTime;
-    using SelnoRix.WebPlatform.Services.Contracts.Registration;
-    using SelnoRix.WebPlatform.Services.Contracts.ThirdParty;
+    using global::SelnoRix.WebPlatform.Services.Contracts;
+    using global::SelnoRix.WebPlatform.Services.Contracts.Accounts;
+    using global::SelnoRix.WebPlatform.Services.Contracts.Agronomic.Transfer;
+    using global::SelnoRix.WebPlatform.Services.Contracts.CloudSync;
+    using global::SelnoRix.WebPlatform.Services.Contracts.Contacts;
+    using global::SelnoRix.WebPlatform.Services.Contracts.Diagnostic;
+    using global::SelnoRix.WebPlatform.Services.Contracts.DisplaySync;
+    using global::SelnoRix.WebPlatform.Services.Contracts.Errors;
+    using global::SelnoRix.WebPlatform.Services.Contracts.FileRelay;
+    using global::SelnoRix.WebPlatform.Services.Contracts.RealTime;
+    using global::SelnoRix.WebPlatform.Services.Contracts.Registration;
+    using global::SelnoRix.WebPlatform.Services.Contracts.ThirdParty;
 
     using log4net;
 
     using BrateRel.Shared.Core;
     using BrateRel.Shared.Core.Attributes;
+    using NotNullAttribute = BrateRel.Shared.Core.Attributes.NotNullAttribute;
 
     /// <summary>
     /// Defines the <see cref="SelnoRixApiManagerExtensions" />.
@@ -829,7 +830,7 @@ namespace BrateRel.Shared.Web.SelnoRix
             Guard.IsNotNull(apiManager, nameof(apiManager));
             Guard.IsNotNull(dataRequest, nameof(dataRequest));
             // At least one physical identifier is required before the transfer request is sent.
-            Guard.IsNotNullOrEmpty(dataRequest.PhysicalIdentifiers, nameof(dataRequest.PhysicalIdentifiers));
+            Guard.IsNotNullOrEmpty<PhysicalIdentifierContract>(dataRequest.PhysicalIdentifiers, nameof(dataRequest.PhysicalIdentifiers));
 
             return apiManager.ExecuteApiRequestAsync<ProductTransferContract>(
                 "api/AgronomicTransfer/ProductTransferData",
@@ -889,7 +890,7 @@ namespace BrateRel.Shared.Web.SelnoRix
             Guard.IsNotNull(apiManager, nameof(apiManager));
             Guard.IsNotNull(dataRequest, nameof(dataRequest));
             // At least one physical identifier is required here as well.
-            Guard.IsNotNullOrEmpty(dataRequest.PhysicalIdentifiers, nameof(dataRequest.PhysicalIdentifiers));
+            Guard.IsNotNullOrEmpty<PhysicalIdentifierContract>(dataRequest.PhysicalIdentifiers, nameof(dataRequest.PhysicalIdentifiers));
 
             return apiManager.ExecuteApiRequestAsync<SelnoRixTransferContract>(
                 "api/AgronomicTransfer/FieldTransferData",
@@ -951,7 +952,7 @@ namespace BrateRel.Shared.Web.SelnoRix
                 if (httpContent == null)
                 {
                     throw new ApiResponseException(
-                        OAuthTwoErrorCode.Unknown,
+                        OAuthTwoErrorCode.None,
                         HttpStatusCode.InternalServerError,
                         "RealTimeMapGetMapLogFilePart-01",
                         "Missing stream content in response.");
@@ -968,7 +969,7 @@ namespace BrateRel.Shared.Web.SelnoRix
                 {
                     // this is a required processing step in our API
                     throw new ApiResponseException(
-                        OAuthTwoErrorCode.Unknown,
+                        OAuthTwoErrorCode.None,
                         HttpStatusCode.InternalServerError,
                         "RealTimeMapGetMapLogFilePart-02",
                         "Missing stream content file name.");
@@ -981,7 +982,7 @@ namespace BrateRel.Shared.Web.SelnoRix
                 {
                     // the server must respond with the correct MLF ID.
                     throw new ApiResponseException(
-                        OAuthTwoErrorCode.Unknown,
+                        OAuthTwoErrorCode.None,
                         HttpStatusCode.InternalServerError,
                         "RealTimeMapGetMapLogFilePart-03",
                         $"Content file name could not be parsed or does not match expected request contract MLF ID. {fileName} | {mlfIdAsGuid} != {requestContract.MlfId}.");
@@ -1005,7 +1006,7 @@ namespace BrateRel.Shared.Web.SelnoRix
                 {
                     // this is a required processing step in our API
                     throw new ApiResponseException(
-                        OAuthTwoErrorCode.Unknown,
+                        OAuthTwoErrorCode.None,
                         HttpStatusCode.InternalServerError,
                         "RealTimeMapGetMapLogFilePart-04",
                         $"Content entity tag header is not expected. {fileDataHashEtag} != {entityTag}.");
@@ -1016,7 +1017,7 @@ namespace BrateRel.Shared.Web.SelnoRix
                 {
                     // this is a required processing step in our API
                     throw new ApiResponseException(
-                        OAuthTwoErrorCode.Unknown,
+                        OAuthTwoErrorCode.None,
                         HttpStatusCode.InternalServerError,
                         "RealTimeMapGetMapLogFilePart-05",
                         $"Content range header is missing or has invalid units. bytes != {contentRangeHeader?.Unit}.");
@@ -1032,7 +1033,7 @@ namespace BrateRel.Shared.Web.SelnoRix
                     headerContentRangeLength <= 0)
                 {
                     throw new ApiResponseException(
-                        OAuthTwoErrorCode.Unknown,
+                        OAuthTwoErrorCode.None,
                         HttpStatusCode.InternalServerError,
                         "RealTimeMapGetMapLogFilePart-06",
                         $"Content range header indicates invalid range. From:{headerContentRangeFrom} To:{headerContentRangeTo} Length:{headerContentRangeLength}.");
@@ -1066,7 +1067,7 @@ namespace BrateRel.Shared.Web.SelnoRix
                 {
                     // this is a required processing step in our API
                     throw new ApiResponseException(
-                        OAuthTwoErrorCode.Unknown,
+                        OAuthTwoErrorCode.None,
                         HttpStatusCode.InternalServerError,
                         "RealTimeMapGetMapLogFilePart-07",
                         $"Logical content range header is not expected. {expectedLogicalContentRange} != {returnedLogicalContentRange}.");
@@ -1090,7 +1091,7 @@ namespace BrateRel.Shared.Web.SelnoRix
                 else
                 {
                     throw new ApiResponseException(
-                        OAuthTwoErrorCode.Unknown,
+                        OAuthTwoErrorCode.None,
                         HttpStatusCode.InternalServerError,
                         "RealTimeMapGetMapLogFilePart-08",
                         $"Content MD5 hash is missing. Actual length of content hash bytes:{md5Bytes.GetSafeCount()}.");
@@ -1103,7 +1104,7 @@ namespace BrateRel.Shared.Web.SelnoRix
                 if (!"application/vnd.braterel.mlf-part".EqualsOrdinalIgnoreCase(mediaType))
                 {
                     throw new ApiResponseException(
-                        OAuthTwoErrorCode.Unknown,
+                        OAuthTwoErrorCode.None,
                         HttpStatusCode.InternalServerError,
                         "RealTimeMapGetMapLogFilePart-09",
                         $"Stream content type is not expected. application/vnd.braterel.mlf-part != {mediaType}");
@@ -1116,7 +1117,7 @@ namespace BrateRel.Shared.Web.SelnoRix
                 if (contentLength <= 0 || contentLength != expectedContentLength)
                 {
                     throw new ApiResponseException(
-                        OAuthTwoErrorCode.Unknown,
+                        OAuthTwoErrorCode.None,
                         HttpStatusCode.InternalServerError,
                         "RealTimeMapGetMapLogFilePart-10",
                         $"Stream content has invalid length:{contentLength}. Expected:{expectedContentLength}");
@@ -1144,7 +1145,7 @@ namespace BrateRel.Shared.Web.SelnoRix
                 if (streamCopyLength != expectedContentLength)
                 {
                     throw new ApiResponseException(
-                        OAuthTwoErrorCode.Unknown,
+                        OAuthTwoErrorCode.None,
                         HttpStatusCode.InternalServerError,
                         "RealTimeMapGetMapLogFilePart-11",
                         $"The length of the stream actually read differs from expected {expectedContentLength} != {streamCopyLength}.");
@@ -1158,7 +1159,7 @@ namespace BrateRel.Shared.Web.SelnoRix
                 if (!calculatedContentHash.Equals(contentHash))
                 {
                     throw new ApiResponseException(
-                        OAuthTwoErrorCode.Unknown,
+                        OAuthTwoErrorCode.None,
                         HttpStatusCode.InternalServerError,
                         "RealTimeMapGetMapLogFilePart-12",
                         $"The MD5 hash of the stream differs from expected {contentHash} != {calculatedContentHash}.");

@@ -1,6 +1,6 @@
 using System;
 
-namespace BrateRel.Shared.Core.Threading
+namespace BrateRel.Shared.Core.Exceptions
 {
     /// <summary>
     /// A lock could not be taken within its allowed time.
