@@ -29,7 +29,7 @@ namespace BrateRel.Shared.Web
             {
                 return ErrorContract != null
                        && ErrorContract.IsError
-                       && ErrorContract.OAuthTwoErrorCode == OAuthTwoErrorCode.InvalidToken
+                       && ErrorContract.OAuthTwoErrorCode == OAuthTwoErrorCode.AAuthTokenRequired
                        && ErrorContract.HttpStatusCode == (int)HttpStatusCode.Unauthorized;
             }
         }

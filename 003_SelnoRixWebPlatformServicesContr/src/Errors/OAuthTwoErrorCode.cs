@@ -53,6 +53,17 @@ namespace SelnoRix.WebPlatform.Services.Contracts.Errors
         /// <summary>
         /// Value "insufficient_scope" as defined in: http://tools.ietf.org/html/rfc6750#section-3.1
         /// </summary>
-        InsufficientScope = 8
+        InsufficientScope = 8,
+
+        /// <summary>
+        /// The platform's own: the device is not registered for mobile heartbeats.
+        /// </summary>
+        PhoneNotRegistered = 9,
+
+        /// <summary>
+        /// The platform's own: the bearer token is missing, expired or not accepted, so a new one
+        /// is needed.
+        /// </summary>
+        AAuthTokenRequired = 10
     }
 }
