@@ -138,7 +138,7 @@ namespace BrateRel.Shared.Web
             await ExecuteApiRequestAsyncHelper<TErrorContract>(0, relativeUri, httpMethod, requestData, token);
         }
 
-        public Task<TResponseContract> ExecuteApiRequestAsync<TResponseContract>(string relativeUri, HttpMethod httpMethod, BaseContract requestData)
+        public Task<TResponseContract> ExecuteApiRequestAsync<TResponseContract>(string relativeUri, HttpMethod httpMethod, BaseContract requestData = null)
             where TResponseContract : BaseContract, new()
         {
             return ExecuteApiRequestAsyncHelper<TResponseContract>(0, relativeUri, httpMethod, requestData, CancellationToken.None);
