@@ -559,7 +559,7 @@ namespace LanvoTro.UI
         {
             // Only full internet access counts. Local or constrained network access is reported as
             // no access.
-            return NetworkAccess.Internet == Connectivity.NetworkAccess;
+            return Microsoft.Maui.Networking.NetworkAccess.Internet == Connectivity.NetworkAccess;
         }
         
 

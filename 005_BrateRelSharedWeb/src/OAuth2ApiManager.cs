@@ -165,7 +165,7 @@ namespace BrateRel.Shared.Web
         /// <param name="consumerKeys">The consumer keys.</param>
         /// <param name="refreshToken">The refresh token.</param>
         /// <param name="cancellationToken">The cancellation token.</param>
-        public async Task AuthenticateRefreshTokenAsync(ConsumerKeyData consumerKeys, string refreshToken, CancellationToken cancellationToken)
+        public async Task AuthenticateRefreshTokenAsync(ConsumerKeyData consumerKeys, string refreshToken, CancellationToken cancellationToken = default)
         {
             // Wait on the semaphore.
             if (!await TokenSemaphore.MultiWaitAsync(SemaphoreDeadLockLimit, cancellationToken))

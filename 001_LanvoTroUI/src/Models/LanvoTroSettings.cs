@@ -2,10 +2,9 @@ using Microsoft.AppCenter.Crashes;
 using LanvoTro.UI.Platforms.Android;
 using log4net;
 using System;
-using System.Text.Json.Serialization;
+using Newtonsoft.Json;
 using System.Runtime.CompilerServices;
 using BrateRel.Shared.Core;
-using BrateRel.Shared.Core.Extensions;
 
 namespace LanvoTro.UI.Models
 {

@@ -1,6 +1,5 @@
 using log4net;
 using LanvoTro.Resources.Resources;
-using LanvoTro.UI.Commands;
 using LanvoTro.UI.Models;
 using LanvoTro.UI.ViewModels;
 using Microsoft.Maui.Graphics;
@@ -34,7 +33,7 @@ public partial class LoginPage : ContentPage
     private void SetErrorLabel(SelnoRixApiHelperResult errorCode)
     {
       // No error, so just return
-      if ((SelnoRixApiHelperResult.NONE == errorCode) ||
+      if ((SelnoRixApiHelperResult.NoErrors == errorCode) ||
          (SelnoRixApiHelperResult.ServerLoginSuccess == errorCode) ||
          (SelnoRixApiHelperResult.NoRefreshTokenPresent == errorCode) ||
          (SelnoRixApiHelperResult.ServerLogoutSuccess == errorCode))

@@ -677,7 +677,7 @@ namespace LanvoTro.UI.Platforms.Android
                     // .Result blocks the heartbeat thread until the send finishes, which delays
                     // the next tick.
                     var heartbeatResult = s_FormsApp.HandleLocationChangesAndSendHeartbeat(location).Result;
-                    if (heartbeatResult != HeartbeatStatus.Success)
+                    if (heartbeatResult != Models.SelnoRixApiHelperResult.NoErrors)
                     {
                         LogDebugMessage("SendHeartbeat failed");
                     }

@@ -14,7 +14,7 @@ namespace LanvoTro.UI.Platforms.Android
             ButtonHandler.Mapper.AppendToMapping("RemoveShadowCustomisation", (handler, button) => 
             {
                 // remove the state animator to get rid of the elevation shadow shown from pressed
-                handler.PlatformView.StateListAnimator = null;
+                ((global::Android.Views.View)handler.PlatformView).StateListAnimator = null;
             });
         }
     }

@@ -4,6 +4,7 @@ using Android.App;
 using Android.Content;
 using Android.Webkit;
 using Android.Net;
+using Uri = Android.Net.Uri;
 
 using Guard = BrateRel.Shared.Core.Guard;
 

@@ -1,0 +1,17 @@
+// Stands in for Android.Manifest: the permission names the app checks and requests.
+namespace Android
+{
+    public static class Manifest
+    {
+        public static class Permission
+        {
+            public const string AccessBackgroundLocation = "android.permission.ACCESS_BACKGROUND_LOCATION";
+            public const string AccessCoarseLocation = "android.permission.ACCESS_COARSE_LOCATION";
+            public const string AccessFineLocation = "android.permission.ACCESS_FINE_LOCATION";
+            public const string Camera = "android.permission.CAMERA";
+            public const string PostNotifications = "android.permission.POST_NOTIFICATIONS";
+            public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";
+            public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
+        }
+    }
+}

@@ -1,0 +1,87 @@
+// Stands in for Android.Webkit (the platform web view and its chrome client), Android.Net.Uri and
+// Android.Util.Log. The web view itself is the device's browser; nothing here renders a page.
+using Android.Content;
+
+namespace Android.Webkit
+{
+    public class WebView : Android.Views.View
+    {
+        public WebView(Context context)
+            : base(context)
+        {
+        }
+
+        public WebSettings Settings { get; } = new WebSettings();
+
+        public string Url { get; set; }
+
+        public static void SetWebContentsDebuggingEnabled(bool enabled)
+        {
+        }
+
+        public void SetWebChromeClient(WebChromeClient client)
+        {
+        }
+    }
+
+    public class WebSettings : Java.Lang.Object
+    {
+        public bool JavaScriptEnabled { get; set; }
+    }
+
+    public class WebChromeClient : Java.Lang.Object
+    {
+        public virtual void OnGeolocationPermissionsShowPrompt(string origin, GeolocationPermissions.ICallback callback)
+        {
+        }
+
+        public virtual void OnPermissionRequest(PermissionRequest request)
+        {
+        }
+
+        public virtual bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams)
+        {
+            return false;
+        }
+
+        public abstract class FileChooserParams : Java.Lang.Object
+        {
+            public abstract Intent CreateIntent();
+        }
+    }
+
+    public class GeolocationPermissions : Java.Lang.Object
+    {
+        public interface ICallback
+        {
+            void Invoke(string origin, bool allow, bool retain);
+        }
+    }
+
+    public abstract class PermissionRequest : Java.Lang.Object
+    {
+        public abstract string[] GetResources();
+
+        public abstract void Grant(string[] resources);
+    }
+
+    public interface IValueCallback
+    {
+        void OnReceiveValue(Java.Lang.Object value);
+    }
+}
+
+namespace Android.Net
+{
+    public class Uri : Java.Lang.Object
+    {
+    }
+}
+
+namespace Android.Util
+{
+    public static class Log
+    {
+        public static int Debug(string tag, string msg) => 0;
+    }
+}
