@@ -51,11 +51,11 @@ namespace BrateRel.Shared.Core.Caching
 
         public int Count => Loaded.Count();
 
-        public bool ContainsKey(TKey key) => m_KeyValueMap.TryGetValue(key, out var lazy) && lazy.IsValueCreated;
+        public bool ContainsKey(TKey key) => TryGetValue(key, out _);
 
         public bool TryGetValue(TKey key, out TModel value)
         {
-            value = ContainsKey(key) ? m_KeyValueMap[key].Value : default;
+            value = m_KeyValueMap.TryGetValue(key, out var lazy) && lazy.IsValueCreated ? lazy.Value : default;
             return value != null;
         }
 
