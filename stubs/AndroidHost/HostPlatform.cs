@@ -1,7 +1,10 @@
-// Stands in for what MAUI's Android platform sets up before the app runs: a dispatcher, and the
-// Essentials' FileSystem, Connectivity, DeviceInfo and AppInfo (their SetCurrent seams are internal
-// in MAUI's net10.0 build, so they are reached by reflection here), plus the answers of the
-// permission table: location granted, as by a user who said yes before.
+// Stands in for what MAUI's Android platform sets up before the app runs: a dispatcher, the named
+// font sizes that XAML's FontSize="Large" reads (IFontNamedSizeService), and the
+// Essentials' FileSystem, Connectivity, DeviceInfo, AppInfo, Launcher and Share (their SetCurrent and
+// SetDefault seams are internal in MAUI's net10.0 build, so they are reached by reflection here; the
+// launcher and the share sheet print what the device would open or share), plus the permission
+// table: location granted, as by a user who said yes before, or, with --location, asked for and
+// answered allow or deny.
 using System;
 using System.IO;
 using System.Linq;
@@ -11,6 +14,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.Content.PM;
 using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.ApplicationModel.DataTransfer;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Networking;
@@ -28,19 +34,30 @@ namespace AndroidHost
         public const string DEVICE_MODEL = "stand-in";
         public const string DEVICE_VERSION = "14";
 
-        public static void Setup(string dataDirectory)
+        /// <summary>Sets up the platform for DIR; LOCATION is null (granted before the run), "allow" or "deny".</summary>
+        public static void Setup(string dataDirectory, string location = null)
         {
             DispatcherProvider.SetCurrent(new PlainDispatcherProvider());
             SetCurrent(typeof(FileSystem), new HostFileSystem(Path.GetFullPath(dataDirectory)));
             SetCurrent(typeof(Connectivity), new HostConnectivity());
             SetCurrent(typeof(DeviceInfo), new HostDeviceInfo());
             SetCurrent(typeof(AppInfo), new HostAppInfo());
-            PackageManager.Permissions[Android.Manifest.Permission.AccessFineLocation] = Permission.Granted;
-            PackageManager.Permissions[Android.Manifest.Permission.AccessCoarseLocation] = Permission.Granted;
+            SetCurrent(typeof(Launcher), new HostLauncher(), "SetDefault");
+            SetCurrent(typeof(Share), new HostShare(), "SetDefault");
+            DependencyService.RegisterSingleton<IFontNamedSizeService>(new HostFontNamedSizes());
+            PackageManager.Permissions.Clear();
+            PackageManager.Answers.Clear();
+            var table = location == null ? PackageManager.Permissions : PackageManager.Answers;
+            var answer = location == null || location == "allow" ? Permission.Granted : Permission.Denied;
+            table[Android.Manifest.Permission.AccessFineLocation] = answer;
+            table[Android.Manifest.Permission.AccessCoarseLocation] = answer;
         }
 
-        private static void SetCurrent(Type essentials, object implementation) =>
-            essentials.GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
+        /// <summary>Prints a line of what the device shows, with the time.</summary>
+        public static void Print(string text) => Console.WriteLine($"[{DateTime.Now:HH:mm:ss}] {text}");
+
+        private static void SetCurrent(Type essentials, object implementation, string seam = "SetCurrent") =>
+            essentials.GetMethod(seam, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
                       .Invoke(null, new[] { implementation });
 
         private sealed class HostFileSystem : IFileSystem
@@ -99,6 +116,65 @@ namespace AndroidHost
             public AppTheme RequestedTheme => AppTheme.Light;
             public AppPackagingModel PackagingModel => AppPackagingModel.Packaged;
             public LayoutDirection RequestedLayoutDirection => LayoutDirection.LeftToRight;
+        }
+
+        /// <summary>The named font sizes (FontSize="Large" in XAML) in Android's device-independent units.</summary>
+        private sealed class HostFontNamedSizes : IFontNamedSizeService
+        {
+            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+            {
+                switch (size)
+                {
+                    case NamedSize.Micro: return 10;
+                    case NamedSize.Small: return 14;
+                    case NamedSize.Medium: return 17;
+                    case NamedSize.Large: return 22;
+                    case NamedSize.Header: return 96;
+                    case NamedSize.Title: return 24;
+                    case NamedSize.Caption: return 12;
+                    default: return 16;
+                }
+            }
+        }
+
+        private sealed class HostLauncher : ILauncher
+        {
+            public Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(true);
+
+            public Task<bool> OpenAsync(Uri uri)
+            {
+                Print($"launcher opens {uri}");
+                return Task.FromResult(true);
+            }
+
+            public Task<bool> OpenAsync(OpenFileRequest request)
+            {
+                Print($"launcher opens file {request.File.FullPath} ({request.File.ContentType}, {new FileInfo(request.File.FullPath).Length} bytes)");
+                return Task.FromResult(true);
+            }
+
+            public Task<bool> TryOpenAsync(Uri uri) => OpenAsync(uri);
+        }
+
+        private sealed class HostShare : IShare
+        {
+            public Task RequestAsync(ShareTextRequest request)
+            {
+                Print($"share text \"{request.Title}\" ({request.Text.Length} characters)");
+                return Task.CompletedTask;
+            }
+
+            public Task RequestAsync(ShareFileRequest request) => RequestAsync(new ShareMultipleFilesRequest(request.Title, new[] { request.File }));
+
+            public Task RequestAsync(ShareMultipleFilesRequest request)
+            {
+                foreach (var file in request.Files)
+                {
+                    Print($"share file {file.FullPath} ({file.ContentType}, {new FileInfo(file.FullPath).Length} bytes)");
+                }
+
+                return Task.CompletedTask;
+            }
         }
 
         /// <summary>One plain dispatcher: work runs on the caller's thread, delayed work and timers on the thread pool.</summary>

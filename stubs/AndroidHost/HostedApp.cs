@@ -1,6 +1,7 @@
 // Stands in for Android's part in running the app: creates MainApplication (which builds the MAUI
 // app and so App) and MainActivity, calls their lifecycle, and does what a person at the device
-// would: reads the page shown, types into the login page, and moves the device (location fixes).
+// would: reads the page shown, types into the login page, moves the device (location fixes), and does
+// the actions of shared/DESIGN.md's "The person at the device" (DoAsync).
 using System;
 using System.Linq;
 using System.Threading;
@@ -17,6 +18,8 @@ namespace AndroidHost
 {
     public sealed class HostedApp
     {
+        /// <summary>How long an action waits for the page it acts on.</summary>
+        private static readonly TimeSpan s_ActionWait = TimeSpan.FromSeconds(10);
         private readonly Instrumentation m_Instrumentation = new Instrumentation();
 
         private HostedApp(MainApplication application, MainActivity activity)
@@ -33,9 +36,9 @@ namespace AndroidHost
 #pragma warning restore CS0618
 
         /// <summary>Sets up the platform for DIR, then starts the app as Android does: application, then activity.</summary>
-        public static HostedApp Start(string dataDirectory)
+        public static HostedApp Start(string dataDirectory, string location = null)
         {
-            HostPlatform.Setup(dataDirectory);
+            HostPlatform.Setup(dataDirectory, location);
             var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer) { PackageName = HostPlatform.PACKAGE_NAME };
             var hosted = new HostedApp(application, new MainActivity());
             hosted.m_Instrumentation.CallApplicationOnCreate(application);
@@ -77,6 +80,84 @@ namespace AndroidHost
             entries.First(e => !e.IsPassword).Text = user;
             entries.First(e => e.IsPassword).Text = password;
             ((IButtonController)page.FindByName<Button>("LoginButtonId")).SendClicked();
+        }
+
+        /// <summary>
+        /// Does ACTION as a person would, once the page it acts on is shown: tap:NAME, tap:background,
+        /// home, return. Throws TimeoutException when that page does not show.
+        /// </summary>
+        public async Task DoAsync(string action)
+        {
+            HostPlatform.Print("do: " + action);
+            var argument = action.Substring(action.IndexOf(':') + 1);
+            switch (action.Split(':')[0])
+            {
+                case "tap" when argument == "background":
+                    // Three taps within the login page's two seconds.
+                    var area = (await ShownAsync<LoginPage>()).GetVisualTreeDescendants().OfType<BoxView>().First(b => b.GestureRecognizers.Count > 0);
+                    for (var tap = 0; tap < 3; tap++)
+                    {
+                        Tap(area);
+                    }
+
+                    break;
+                case "tap":
+                    var end = DateTime.UtcNow + s_ActionWait;
+                    VisualElement element;
+                    while ((element = CurrentPage?.FindByName<VisualElement>(argument)) == null || !element.IsVisible)
+                    {
+                        await WaitUntil(end, $"{argument} is not shown");
+                    }
+
+                    Tap(element);
+                    break;
+                case "home":
+                    m_Instrumentation.CallActivityOnPause(Activity);
+                    m_Instrumentation.CallActivityOnStop(Activity);
+                    break;
+                case "return":
+                    m_Instrumentation.CallActivityOnStart(Activity);
+                    m_Instrumentation.CallActivityOnResume(Activity);
+                    break;
+                default:
+                    throw new ArgumentException($"unknown action {action}");
+            }
+        }
+
+        private async Task<TPage> ShownAsync<TPage>() where TPage : Page
+        {
+            var end = DateTime.UtcNow + s_ActionWait;
+            while (!(CurrentPage is TPage))
+            {
+                await WaitUntil(end, $"no {typeof(TPage).Name} is shown");
+            }
+
+            return (TPage)CurrentPage;
+        }
+
+        private static async Task WaitUntil(DateTime end, string failure)
+        {
+            if (DateTime.UtcNow >= end)
+            {
+                throw new TimeoutException(failure);
+            }
+
+            await Task.Delay(50);
+        }
+
+        /// <summary>A button runs its Clicked and command; another view runs its tap gestures' commands.</summary>
+        private static void Tap(VisualElement element)
+        {
+            if (element is IButtonController button)
+            {
+                button.SendClicked();
+                return;
+            }
+
+            foreach (var gesture in ((View)element).GestureRecognizers.OfType<TapGestureRecognizer>())
+            {
+                gesture.Command?.Execute(gesture.CommandParameter);
+            }
         }
 
         /// <summary>Moves the device: the fused location client delivers the fix.</summary>

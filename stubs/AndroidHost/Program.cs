@@ -1,5 +1,7 @@
 // Stands in for Android starting the app: dotnet run --project stubs/AndroidHost -- --data DIR
-//   [--user NAME --password PW] [--fix LAT,LON]... [--seconds N]
+//   [--user NAME --password PW] [--fix LAT,LON]... [--location allow|deny] [--do ACTION]... [--seconds N]
+// The actions (HostedApp.DoAsync) run in order, two seconds apart, once the first page after start-up
+// shows (after sign-in when --user is given). A crash of the app is printed and ends the run with 1.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,7 +16,8 @@ namespace AndroidHost
     {
         public static async Task<int> Main(string[] args)
         {
-            string data = null, user = null, password = null;
+            string data = null, user = null, password = null, location = null;
+            var actions = new List<string>();
             var seconds = 20;
             var fixes = new List<(double Latitude, double Longitude)>();
             for (var index = 0; index + 1 < args.Length; index += 2)
@@ -25,6 +28,8 @@ namespace AndroidHost
                     case "--data": data = value; break;
                     case "--user": user = value; break;
                     case "--password": password = value; break;
+                    case "--location" when value == "allow" || value == "deny": location = value; break;
+                    case "--do": actions.Add(value); break;
                     case "--seconds": seconds = int.Parse(value, CultureInfo.InvariantCulture); break;
                     case "--fix":
                         var parts = value.Split(',');
@@ -38,37 +43,48 @@ namespace AndroidHost
 
             if (data == null)
             {
-                Console.Error.WriteLine("usage: AndroidHost --data DIR [--user NAME --password PW] [--fix LAT,LON]... [--seconds N]");
+                Console.Error.WriteLine("usage: AndroidHost --data DIR [--user NAME --password PW] [--fix LAT,LON]... [--location allow|deny] [--do ACTION]... [--seconds N]");
                 return 2;
             }
 
-            var hosted = HostedApp.Start(data);
+            AppDomain.CurrentDomain.UnhandledException += (sender, e) => Crash(e.ExceptionObject);
+            var hosted = HostedApp.Start(data, location);
+            // Each page is printed as the app shows it.
+            Application.Current.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage))
+                {
+                    HostPlatform.Print($"page: {HostedApp.Describe(hosted.CurrentPage)}");
+                }
+            };
+            HostPlatform.Print($"page: {HostedApp.Describe(hosted.CurrentPage)}");
             var end = DateTime.UtcNow.AddSeconds(seconds);
             var nextFix = DateTime.UtcNow.AddSeconds(1);
             var fixIndex = 0;
-            Page shown = null;
+            Page signInPage = null;
             var typed = false;
+            Task acting = null;
             while (DateTime.UtcNow < end)
             {
                 var page = hosted.CurrentPage;
-                if (!ReferenceEquals(page, shown))
-                {
-                    shown = page;
-                    Console.WriteLine($"[{DateTime.Now:HH:mm:ss}] page: {HostedApp.Describe(page)}");
-                }
-
                 if (page is LoginPage login && user != null && !typed)
                 {
                     typed = true;
-                    Console.WriteLine($"[{DateTime.Now:HH:mm:ss}] typing {user} and the password, tapping Login");
+                    signInPage = login;
+                    HostPlatform.Print($"typing {user} and the password, tapping Login");
                     hosted.SignIn(login, user, password ?? string.Empty);
+                }
+
+                if (acting == null && page != null && !(page is LoginWaitPage) && (user == null || (typed && !ReferenceEquals(page, signInPage))))
+                {
+                    acting = ActAsync(hosted, actions);
                 }
 
                 // The device goes on reporting where it is: the fixes are given in turn, again and again.
                 if (fixes.Count > 0 && DateTime.UtcNow >= nextFix)
                 {
                     var (latitude, longitude) = fixes[fixIndex++ % fixes.Count];
-                    Console.WriteLine(FormattableString.Invariant($"[{DateTime.Now:HH:mm:ss}] fix: {latitude},{longitude}"));
+                    HostPlatform.Print(FormattableString.Invariant($"fix: {latitude},{longitude}"));
                     hosted.GiveFix(latitude, longitude);
                     nextFix = DateTime.UtcNow.AddSeconds(3);
                 }
@@ -76,15 +92,36 @@ namespace AndroidHost
                 Thread.Sleep(100);
             }
 
-            var last = hosted.CurrentPage;
-            if (!ReferenceEquals(last, shown))
-            {
-                Console.WriteLine($"[{DateTime.Now:HH:mm:ss}] page: {HostedApp.Describe(last)}");
-            }
-
             hosted.Stop();
-            Console.WriteLine($"[{DateTime.Now:HH:mm:ss}] stopped");
+            HostPlatform.Print("stopped");
             return 0;
+        }
+
+        private static async Task ActAsync(HostedApp hosted, List<string> actions)
+        {
+            foreach (var action in actions)
+            {
+                await Task.Delay(2000);
+                try
+                {
+                    await hosted.DoAsync(action);
+                }
+                catch (TimeoutException e)
+                {
+                    HostPlatform.Print($"cannot do {action}: {e.Message}");
+                }
+                catch (Exception e)
+                {
+                    Crash(e);
+                }
+            }
+        }
+
+        /// <summary>As Android ends a crashed app: the exception is printed and the run ends with 1.</summary>
+        private static void Crash(object exception)
+        {
+            HostPlatform.Print($"crash: {exception}");
+            Environment.Exit(1);
         }
     }
 }

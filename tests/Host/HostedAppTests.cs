@@ -14,7 +14,10 @@ using Xunit;
 
 namespace LanvoTro.Tests.Host
 {
-    /// <summary>A1 to A4: the app started by stubs/AndroidHost as Android starts it, against the server stand-in.</summary>
+    /// <summary>
+    /// A1 to A4, A7, A9 to A11: the app started by stubs/AndroidHost as Android starts it, against the
+    /// server stand-in, and a person's actions at the device.
+    /// </summary>
     [Collection(AppCollection.NAME)]
     public class HostedAppTests : IClassFixture<ServerFixture>, IDisposable
     {
@@ -54,6 +57,24 @@ namespace LanvoTro.Tests.Host
             var manager = new SelnoRixApiManager(m_Server.BaseUrl);
             await manager.AuthenticateResourceOwnerPasswordAsync(SelnoRixEnvironmentSettings.GetConsumerKeyData(SelnoRixEnvironment.Local), "jsmith", "fieldpass123");
             return manager.BearerToken.RefreshToken;
+        }
+
+        /// <summary>What the device shows while RUN goes: the host's printed lines.</summary>
+        private static async Task<string> PrintedAsync(Func<Task> run)
+        {
+            var console = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(printed));
+            try
+            {
+                await run();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            return printed.ToString();
         }
 
         [Fact]
@@ -137,6 +158,73 @@ namespace LanvoTro.Tests.Host
             {
                 hosted.Stop();
             }
+        }
+
+        [Theory]
+        [InlineData("allow", true)]
+        [InlineData("deny", false)]
+        public async Task The_location_disclosure_comes_before_the_permission_request_whose_answer_decides_whether_location_starts(string answer, bool starts)
+        {
+            SaveSignedInSettings(await IssuedRefreshTokenAsync());
+            var printed = await PrintedAsync(async () =>
+            {
+                var hosted = HostedApp.Start(m_Data, answer);
+                try
+                {
+                    await hosted.DoAsync("tap:OkButton");
+                    Assert.IsType<MainPage>(await hosted.WaitForPageAsync(p => p is MainPage, s_Wait));
+                    // The answer comes at once; the next heartbeat tick, 5 s on, starts location.
+                    await Task.Delay(8000);
+                }
+                finally
+                {
+                    hosted.Stop();
+                }
+            });
+
+            Assert.Equal(starts, printed.Contains("notification: SelnoRix: SelnoRix is sharing your location with your organization."));
+        }
+
+        [Fact]
+        public async Task Three_background_taps_show_the_share_button_which_shares_the_log_file()
+        {
+            var printed = await PrintedAsync(async () =>
+            {
+                var hosted = HostedApp.Start(m_Data);
+                try
+                {
+                    await hosted.DoAsync("tap:background");
+                    await hosted.DoAsync("tap:ShareLogFileButton");
+                    await Task.Delay(500);
+                }
+                finally
+                {
+                    hosted.Stop();
+                }
+            });
+
+            Assert.Contains("share text \"Your SelnoRix logfile\"", printed);
+        }
+
+        [Fact]
+        public async Task The_login_pages_links_open_outside_the_app()
+        {
+            var printed = await PrintedAsync(async () =>
+            {
+                var hosted = HostedApp.Start(m_Data);
+                try
+                {
+                    await hosted.DoAsync("tap:ForgotPasswordButton");
+                    await hosted.DoAsync("tap:LearnMoreButton");
+                }
+                finally
+                {
+                    hosted.Stop();
+                }
+            });
+
+            Assert.Contains("launcher opens https://account.example/Account/ResetPassword", printed);
+            Assert.Contains("launcher opens https://learnmore.example/", printed);
         }
     }
 }

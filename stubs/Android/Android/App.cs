@@ -1,5 +1,6 @@
 // Stands in for Android.App: the application, activity and service base classes with the members
-// the app calls and overrides, the manifest attributes, notifications, and Instrumentation, through
+// the app calls and overrides, the manifest attributes, notifications (printed as the shade shows
+// them), and Instrumentation, through
 // which the host program drives the lifecycle (Android calls the protected lifecycle methods itself).
 using System;
 using Android.Content;
@@ -108,10 +109,12 @@ namespace Android.App
 
         public void StartForeground(int id, Notification notification)
         {
+            NotificationManager.Show(id, notification);
         }
 
         public void StartForeground(int id, Notification notification, ForegroundService foregroundServiceType)
         {
+            NotificationManager.Show(id, notification);
         }
 
         public void StopSelf()
@@ -170,6 +173,8 @@ namespace Android.App
 
     public class Notification : Java.Lang.Object
     {
+        internal string Title { get; set; }
+        internal string Text { get; set; }
     }
 
     public class NotificationChannel : Java.Lang.Object
@@ -179,22 +184,45 @@ namespace Android.App
         }
     }
 
+    /// <summary>
+    /// The notification shade: a notification shown under a new id is printed once, with its title
+    /// and text; an update under the same id is not printed again until the notifications go.
+    /// </summary>
     public class NotificationManager : Java.Lang.Object
     {
+        private static readonly System.Collections.Generic.HashSet<int> s_Shown = new System.Collections.Generic.HashSet<int>();
+
         public void CreateNotificationChannel(NotificationChannel channel)
         {
         }
 
         public void DeleteNotificationChannel(string channelId)
         {
+            CancelAll();
         }
 
         public void Notify(int id, Notification notification)
         {
+            Show(id, notification);
         }
 
         public void CancelAll()
         {
+            lock (s_Shown)
+            {
+                s_Shown.Clear();
+            }
+        }
+
+        internal static void Show(int id, Notification notification)
+        {
+            lock (s_Shown)
+            {
+                if (s_Shown.Add(id))
+                {
+                    Console.WriteLine($"[{DateTime.Now:HH:mm:ss}] notification: {notification.Title}: {notification.Text}");
+                }
+            }
         }
     }
 

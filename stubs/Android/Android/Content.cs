@@ -1,11 +1,13 @@
 // Stands in for Android.Content: the context (system services, permission checks, assets, and the
-// service start and bind steps Android performs), intents, clip data and service connections.
+// service start and bind steps Android performs), the app's resources, intents, clip data and service connections.
 // Started and bound services live in one table per process, as on Android: StartService and
 // BindService create the service (OnCreate) if it is not running; StartService then calls
 // OnStartCommand; BindService takes the service's binder (OnBind) and hands it to the connection
 // (OnServiceConnected); UnbindService calls OnUnbind; Service.StopSelf calls OnDestroy.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
 using Android.Content.PM;
 using Android.Content.Res;
 using Android.OS;
@@ -212,10 +214,16 @@ namespace Android.Content.PM
         public const string FeatureCamera = "android.hardware.camera";
 
         /// <summary>
-        /// The permission table: what the user has granted, and how a request for a permission is
-        /// answered. The host program sets it; a permission not in it is denied.
+        /// The permission table: what the user has granted. The host program sets it; a permission
+        /// not in it is denied.
         /// </summary>
         public static IDictionary<string, Permission> Permissions { get; } = new System.Collections.Concurrent.ConcurrentDictionary<string, Permission>();
+
+        /// <summary>
+        /// How the user answers a request for a permission; the host program sets it. A request for
+        /// a permission not in it is answered with the permission table as it stands.
+        /// </summary>
+        public static IDictionary<string, Permission> Answers { get; } = new System.Collections.Concurrent.ConcurrentDictionary<string, Permission>();
 
         public bool HasSystemFeature(string featureName) => false;
 
@@ -228,9 +236,19 @@ namespace Android.Content.PM
 
 namespace Android.Content.Res
 {
+    /// <summary>
+    /// The app's resources: a string id's name comes from the app's Resource.String (the designer
+    /// class), its text from the app's strings.xml, copied to Resources/values beside the program.
+    /// </summary>
     public class Resources : Java.Lang.Object
     {
-        public string GetString(int id) => string.Empty;
+        public string GetString(int id)
+        {
+            var name = typeof(_Microsoft.Android.Resource.Designer.ResourceConstant.String).GetFields()
+                                                                                         .First(f => (int)f.GetRawConstantValue() == id).Name;
+            var strings = XDocument.Load(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "values", "strings.xml"));
+            return strings.Root.Elements("string").First(e => (string)e.Attribute("name") == name).Value;
+        }
     }
 
     /// <summary>

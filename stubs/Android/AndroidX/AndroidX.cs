@@ -1,6 +1,7 @@
 // Stands in for AndroidX.Core (Xamarin.AndroidX.Core): permission checks and requests, and the
-// notification builder. A permission request is answered from the host program's permission table
-// (Android.Content.PM.PackageManager.Permissions) through the activity's OnRequestPermissionsResult.
+// notification builder. A permission request is answered as the host program's answer table says
+// (Android.Content.PM.PackageManager.Answers), which the permission table then keeps, through the
+// activity's OnRequestPermissionsResult.
 using System.Linq;
 using Android.App;
 using Android.Content;
@@ -23,6 +24,11 @@ namespace AndroidX.Core.App
     {
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
+            foreach (var permission in permissions.Where(PackageManager.Answers.ContainsKey))
+            {
+                PackageManager.Permissions[permission] = PackageManager.Answers[permission];
+            }
+
             var grantResults = permissions.Select(activity.CheckSelfPermission).ToArray();
             activity.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
@@ -32,8 +38,13 @@ namespace AndroidX.Core.App
     {
         public const int PriorityDefault = 0;
 
+        /// <summary>Keeps the title and text it is given (a big text stands for the text when none is set).</summary>
         public class Builder
         {
+            private string m_Title;
+            private string m_Text;
+            private Style m_Style;
+
             public Builder(Context context, string channelId)
             {
             }
@@ -41,11 +52,11 @@ namespace AndroidX.Core.App
             public Builder SetSmallIcon(int icon) => this;
             public Builder SetOngoing(bool ongoing) => this;
             public Builder SetColor(int argb) => this;
-            public Builder SetStyle(Style style) => this;
-            public Builder SetContentTitle(string title) => this;
-            public Builder SetContentText(string text) => this;
+            public Builder SetStyle(Style style) { m_Style = style; return this; }
+            public Builder SetContentTitle(string title) { m_Title = title; return this; }
+            public Builder SetContentText(string text) { m_Text = text; return this; }
             public Builder SetPriority(int pri) => this;
-            public Notification Build() => new Notification();
+            public Notification Build() => new Notification { Title = m_Title, Text = m_Text ?? (m_Style as BigTextStyle)?.Text };
         }
 
         public abstract class Style
@@ -54,7 +65,9 @@ namespace AndroidX.Core.App
 
         public class BigTextStyle : Style
         {
-            public BigTextStyle BigText(string cs) => this;
+            internal string Text { get; private set; }
+
+            public BigTextStyle BigText(string cs) { Text = cs; return this; }
         }
     }
 }
