@@ -8,7 +8,7 @@ using BrateRel.Shared.Core.Attributes;
 namespace BrateRel.Shared.Core
 {
     /// <summary>
-    /// Extensions on BaseModel: a fluent null guard and flattening to a key/value map keyed by JSON
+    /// A fluent null guard on any class, and flattening of a BaseModel to a key/value map keyed by JSON
     /// property names.
     /// </summary>
     public static class BaseModelExtensions

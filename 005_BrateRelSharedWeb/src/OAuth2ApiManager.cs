@@ -741,7 +741,7 @@ namespace BrateRel.Shared.Web
             // Convert the error (no false positives here).
             OAuthTwoErrorCode errorCode;
             // Only the exact lowercase OAuth2 error strings are mapped. Any other value, including
-            // null, becomes Undefined rather than a guessed code.
+            // null, becomes None rather than a guessed code.
             switch (oauth2ErrorContract.Error)
             {
                 case "invalid_token":

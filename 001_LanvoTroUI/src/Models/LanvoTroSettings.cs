@@ -38,7 +38,7 @@ namespace LanvoTro.UI.Models
         }
 
         /// <summary>
-        /// Excluded from System.Text.Json serialization.
+        /// Left out of the saved settings (Newtonsoft.Json ignores it).
         /// </summary>
         [JsonIgnore]
         public bool IsLoggedIn
