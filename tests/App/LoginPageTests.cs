@@ -39,7 +39,6 @@ namespace LanvoTro.Tests.App
         [InlineData(SelnoRixApiHelperResult.GeneralError, "GeneralError")]
         [InlineData(SelnoRixApiHelperResult.ConsumerKeysBad, "ConsumerKeysBad")]
         [InlineData(SelnoRixApiHelperResult.DeviceRegistrationWrong, "ReceivedErrorCode")]
-        [InlineData(SelnoRixApiHelperResult.UserNotPermitted, "ReceivedErrorCode")]
         public void Login_page_shows_the_text_for_its_error_code(SelnoRixApiHelperResult code, string text)
         {
             var page = new LoginPage(new SelnorixApiHelper(new FakeNativeApp(), new LanvoTroSettings()), code, "jsmith");

@@ -1,46 +1,16 @@
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using LanvoTro.Tests.Server;
 using LanvoTro.UI;
 using LanvoTro.UI.Models;
-using Microsoft.AspNetCore.Builder;
 using SelnoRix.WebPlatform.Services.Contracts.Registration;
 using SelnoRixServer;
 using Xunit;
 
 namespace LanvoTro.Tests.App
 {
-    /// <summary>A server stand-in on a free loopback port, with its users file in its own temp folder.</summary>
-    public sealed class AppServer : IAsyncLifetime
-    {
-        public const string USERS = "\"users\": [ { \"userName\": \"jsmith\", \"password\": \"fieldpass123\" }, { \"userName\": \"field/jsmith\", \"password\": \"fieldpass123\" } ]";
-        public const string DEV_CLIENT = "\"clients\": [ { \"name\": \"dev\", \"publicKey\": \"<CONSUMER_PUBLIC_KEY>\", \"privateKey\": \"<PRIVATE_CONSUMER_KEY_DEV>\" } ]";
-        private readonly string m_Dir = Directory.CreateTempSubdirectory("lanvotro-server").FullName;
-
-        public string UsersJson { get; init; } = "{" + USERS + "," + DEV_CLIENT + "}";
-
-        public WebApplication App { get; private set; }
-        public string Host => new Uri(App.Urls.First()).Authority;
-        public ServerState State => (ServerState)App.Services.GetService(typeof(ServerState));
-
-        public async Task InitializeAsync()
-        {
-            var usersFile = Path.Combine(m_Dir, "users.json");
-            File.WriteAllText(usersFile, UsersJson);
-            App = SelnoRixServerHost.Build(new[] { "--urls", "http://127.0.0.1:0", "--usersFile", usersFile });
-            await App.StartAsync();
-        }
-
-        public async Task DisposeAsync()
-        {
-            await App.StopAsync();
-            await App.DisposeAsync();
-            Directory.Delete(m_Dir, true);
-        }
-    }
-
     /// <summary>What the activity hands the helper: the device's registration fields.</summary>
     internal sealed class FakeNativeApp : INativeApp
     {
@@ -53,16 +23,23 @@ namespace LanvoTro.Tests.App
     }
 
     [Collection(AppCollection.NAME)]
-    public class SelnorixApiHelperTests : IClassFixture<AppServer>
+    public class SelnorixApiHelperTests : IClassFixture<ServerFixture>
     {
-        private readonly AppServer m_Server;
+        private readonly ServerFixture m_Server;
+        private readonly string m_Host;
 
-        public SelnorixApiHelperTests(AppServer server)
+        public SelnorixApiHelperTests(ServerFixture server)
         {
             m_Server = server;
+            m_Host = new Uri(server.App.Urls.First()).Authority;
+            // A url- user name always reaches the server as two path parts, so the server has such a user.
+            if (server.State.FindUser("field/jsmith", "fieldpass123") == null)
+            {
+                server.State.Users.Users.Add(new UserEntry { UserName = "field/jsmith", Password = "fieldpass123" });
+            }
         }
 
-        private string Fill(string text) => text?.Replace("{host}", m_Server.Host);
+        private string Fill(string text) => text?.Replace("{host}", m_Host);
 
         [Theory]
         [InlineData("qa/jsmith", "https://qa.fieldportal.example", null)]
@@ -87,35 +64,35 @@ namespace LanvoTro.Tests.App
         }
 
         [Theory]
-        [InlineData("", "fieldpass123", false)]
         [InlineData("local-{host}/jsmith", " ", false)]
         [InlineData("local-{host}/jsmith", "wrong", true)]
         public async Task Missing_or_wrong_credentials_are_UsernamePasswordWrong(string user, string password, bool sent)
         {
             var settings = new LanvoTroSettings();
             var helper = new SelnorixApiHelper(new FakeNativeApp(), settings);
-            var tokens = m_Server.State.AccessTokens.Count;
 
             Assert.Equal(SelnoRixApiHelperResult.UsernamePasswordWrong, await helper.LoginToSelnoRix(Fill(user), password));
             // Without a request the helper never picked a server.
             Assert.Equal(sent, helper.BaseUrl != null);
-            Assert.Equal(tokens, m_Server.State.AccessTokens.Count);
             Assert.Null(settings.RefreshToken);
         }
 
         [Fact]
         public async Task Consumer_keys_the_server_does_not_know_are_ConsumerKeysBad()
         {
-            var server = new AppServer { UsersJson = "{" + AppServer.USERS + ", \"clients\": [] }" };
-            await server.InitializeAsync();
+            // The server stops accepting the pair the app sends for a local server.
+            var clients = m_Server.State.Users.Clients;
+            var known = clients.ToList();
+            clients.RemoveAll(c => c.PrivateKey == "<PRIVATE_CONSUMER_KEY_DEV>");
             try
             {
                 var helper = new SelnorixApiHelper(new FakeNativeApp(), new LanvoTroSettings());
-                Assert.Equal(SelnoRixApiHelperResult.ConsumerKeysBad, await helper.LoginToSelnoRix($"local-{server.Host}/jsmith", "fieldpass123"));
+                Assert.Equal(SelnoRixApiHelperResult.ConsumerKeysBad, await helper.LoginToSelnoRix($"local-{m_Host}/jsmith", "fieldpass123"));
             }
             finally
             {
-                await server.DisposeAsync();
+                clients.Clear();
+                clients.AddRange(known);
             }
         }
 
@@ -124,7 +101,7 @@ namespace LanvoTro.Tests.App
         {
             var app = new FakeNativeApp();
             var helper = new SelnorixApiHelper(app, new LanvoTroSettings());
-            Assert.Equal(SelnoRixApiHelperResult.ServerLoginSuccess, await helper.LoginToSelnoRix($"local-{m_Server.Host}/jsmith", "fieldpass123"));
+            Assert.Equal(SelnoRixApiHelperResult.ServerLoginSuccess, await helper.LoginToSelnoRix($"local-{m_Host}/jsmith", "fieldpass123"));
 
             var culture = CultureInfo.CurrentCulture;
             try

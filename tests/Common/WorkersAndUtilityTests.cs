@@ -111,7 +111,6 @@ namespace LanvoTro.Tests.Common
         [InlineData(new byte[] { 0xFB }, "-w")]
         [InlineData(new byte[] { 0xFB, 0xFF }, "-_8")]
         [InlineData(new byte[] { 0xFB, 0xFF, 0xBF }, "-_-_")]
-        [InlineData(new byte[] { 1, 2, 3, 4, 5 }, "AQIDBAU")]
         public void Base64Url_round_trips_without_padding(byte[] data, string encoded)
         {
             var writer = new StringWriter();

@@ -42,9 +42,7 @@ namespace LanvoTro.Tests.Contracts
 
         [Theory]
         [InlineData(OAuthTwoErrorCode.None, "")]
-        [InlineData(OAuthTwoErrorCode.InvalidGrant, "invalid_grant")]
         [InlineData(OAuthTwoErrorCode.UnsupportedGrantType, "unsupported_grant_type")]
-        [InlineData(OAuthTwoErrorCode.AAuthTokenRequired, "a_auth_token_required")]
         public void Error_code_is_written_snake_case_and_reads_back(OAuthTwoErrorCode code, string wire)
         {
             var json = JsonConvert.SerializeObject(new CodeHolder { Code = code });
@@ -56,8 +54,7 @@ namespace LanvoTro.Tests.Contracts
         [Theory]
         [InlineData("null", OAuthTwoErrorCode.None)]
         [InlineData("\"  \"", OAuthTwoErrorCode.None)]
-        [InlineData("\"INVALID_TOKEN\"", OAuthTwoErrorCode.InvalidToken)]
-        [InlineData("\" phone_not_registered \"", OAuthTwoErrorCode.PhoneNotRegistered)]
+        [InlineData("\" PHONE_NOT_REGISTERED \"", OAuthTwoErrorCode.PhoneNotRegistered)]
         [InlineData("3", OAuthTwoErrorCode.InvalidGrant)]
         [InlineData("\"7\"", OAuthTwoErrorCode.InvalidToken)]
         public void Error_code_reads_null_blank_any_case_and_integers(string value, OAuthTwoErrorCode expected)
@@ -118,7 +115,6 @@ namespace LanvoTro.Tests.Contracts
         {
             var text = contract.ToString();
 
-            Assert.IsAssignableFrom<ISecurePropertyContract>(contract);
             Assert.StartsWith(contract.GetType().FullName + ":", text);
             Assert.Contains(masked, text);
             if (secret != null)

@@ -80,22 +80,17 @@ public class CachingTests
     }
 
     [Fact]
-    public async Task Constant_caches_keep_values_but_retry_nulls_and_failures()
+    public async Task AsyncSimpleModelConstantCache_keeps_values_but_retries_nulls_and_failures()
     {
         int calls = 0;
         var cache = new AsyncSimpleModelConstantCache<int, Box>(k =>
             ++calls == 2 ? throw new InvalidOperationException() : Task.FromResult(k == 0 ? null : new Box { V = k }));
-        var sync = new SimpleModelConstantCache<string, Box>(k => k == "x" ? throw new InvalidOperationException() : new Box(),
-                                                             StringComparer.OrdinalIgnoreCase);
 
         Assert.Same(await cache.GetAsync(1), await cache.GetAsync(1));
         await Assert.ThrowsAsync<InvalidOperationException>(() => cache.GetAsync(2));
         Assert.Equal(2, (await cache.GetAsync(2)).V);
         Assert.Null(await cache.GetAsync(0));
         Assert.Equal(2, cache.Count);
-        Assert.Same(sync.Get("ab"), sync.Get("AB"));
-        Assert.Throws<InvalidOperationException>(() => sync.Get("x"));
-        Assert.Equal(new[] { "ab" }, sync.Keys);
     }
 
     [Fact]

@@ -132,8 +132,8 @@ namespace LanvoTro.Tests.Web
             new object[] { new ApiResponseException(OAuthTwoErrorCode.InvalidGrant, HttpStatusCode.BadRequest, "S9", "no"), "\"ErrorCode\":\"invalid_grant\",\"SelnoRixErrorCode\":\"S9\"" },
             new object[] { new SimpleApiException("s") { HttpStatusCode = HttpStatusCode.Conflict }, "\"HttpStatusCode\":409" },
             new object[] { new SelnoRixErrorResponseException("e", HttpStatusCode.BadGateway), "\"StatusCode\":502" },
-            new object[] { new SelnoRixLogoutException("l"), "\"HResult\":" },
-            new object[] { new FatalBindingException("f"), "\"HResult\":" },
+            new object[] { new SelnoRixLogoutException("l"), "{\"ExceptionData\":{},\"HelpLink\":null,\"HResult\":-2146233088}" },
+            new object[] { new FatalBindingException("f"), "{\"ExceptionData\":{},\"HelpLink\":null,\"HResult\":-2146233088}" },
         };
 
         [Theory]
