@@ -21,6 +21,7 @@ namespace AndroidHost
         /// <summary>How long an action waits for the page it acts on.</summary>
         private static readonly TimeSpan s_ActionWait = TimeSpan.FromSeconds(10);
         private readonly Instrumentation m_Instrumentation = new Instrumentation();
+        private string m_UploadFile;
 
         private HostedApp(MainApplication application, MainActivity activity)
         {
@@ -41,11 +42,40 @@ namespace AndroidHost
             HostPlatform.Setup(dataDirectory, location);
             var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer) { PackageName = HostPlatform.PACKAGE_NAME };
             var hosted = new HostedApp(application, new MainActivity());
+            Android.App.Activity.ActivityForResult = hosted.Choose;
             hosted.m_Instrumentation.CallApplicationOnCreate(application);
+            Microsoft.Maui.Controls.Application.Current.PropertyChanged += hosted.OnAppPropertyChanged;
+            HostPlatform.Print($"page: {Describe(hosted.CurrentPage)}");
             hosted.m_Instrumentation.CallActivityOnCreate(hosted.Activity, null);
             hosted.m_Instrumentation.CallActivityOnStart(hosted.Activity);
             hosted.m_Instrumentation.CallActivityOnResume(hosted.Activity);
             return hosted;
+        }
+
+        /// <summary>Each page the app shows is printed; a MainPage and its web view get their handlers, as on the device.</summary>
+        private void OnAppPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != "MainPage")
+            {
+                return;
+            }
+
+            var page = CurrentPage;
+            HostPlatform.Print($"page: {Describe(page)}");
+            if (page is MainPage main && main.Handler == null)
+            {
+                main.FindByName<WebView>("webView").Handler = new HostWebViewHandler();
+                main.Handler = new HostPageHandler();
+            }
+        }
+
+        /// <summary>The file chooser that the upload's intent starts: it picks FILE (upload:FILE) and answers Ok.</summary>
+        private (Result, Android.Content.Intent) Choose(Android.Content.Intent intent)
+        {
+            var uri = Android.Net.Uri.Parse(new Uri(System.IO.Path.GetFullPath(m_UploadFile)).AbsoluteUri);
+            var multiple = intent.Extras.TryGetValue(Android.Content.Intent.ExtraAllowMultiple, out var allowed) && allowed;
+            HostPlatform.Print($"chooser ({intent.Action}, type {intent.Type}, {string.Join(", ", intent.Categories)}{(multiple ? ", multiple" : string.Empty)}) picks {uri}");
+            return (Result.Ok, multiple ? new Android.Content.Intent { ClipData = Android.Content.ClipData.NewRawUri(null, uri) } : new Android.Content.Intent { Data = uri });
         }
 
         public void Stop()
@@ -84,7 +114,8 @@ namespace AndroidHost
 
         /// <summary>
         /// Does ACTION as a person would, once the page it acts on is shown: tap:NAME, tap:background,
-        /// home, return. Throws TimeoutException when that page does not show.
+        /// visit:URL, back, download:URL, upload:FILE, home, return. Throws TimeoutException when that
+        /// page does not show.
         /// </summary>
         public async Task DoAsync(string action)
         {
@@ -111,6 +142,24 @@ namespace AndroidHost
 
                     Tap(element);
                     break;
+                case "visit":
+                    (await WebViewShownAsync()).Navigate(argument, WebNavigationEvent.NewPage);
+                    break;
+                case "back":
+                    CurrentPage.SendBackButtonPressed();
+                    break;
+                case "download":
+                    // As the portal's download link does: the form to post, then the app's download address.
+                    var page = await WebViewShownAsync();
+                    page.Evaluate($"this.agl = this.agl || {{}}; agl.downloadPostForm = {{ url: '{argument}', subject: 'Form download', cookieName: 'PortalSession', cookieValue: 'host', data: {{}} }};");
+                    page.Navigate("lanvotro://downloadpostform", WebNavigationEvent.NewPage);
+                    break;
+                case "upload":
+                    // The portal's file input: the browser asks the chrome client for a get-content chooser.
+                    var view = (await WebViewShownAsync()).PlatformView;
+                    m_UploadFile = argument;
+                    view.WebChromeClient.OnShowFileChooser(view, new FileInput(), new GetContentParams());
+                    break;
                 case "home":
                     m_Instrumentation.CallActivityOnPause(Activity);
                     m_Instrumentation.CallActivityOnStop(Activity);
@@ -133,6 +182,30 @@ namespace AndroidHost
             }
 
             return (TPage)CurrentPage;
+        }
+
+        private async Task<HostWebViewHandler> WebViewShownAsync()
+        {
+            var end = DateTime.UtcNow + s_ActionWait;
+            HostWebViewHandler handler;
+            while ((handler = (CurrentPage as MainPage)?.FindByName<WebView>("webView").Handler as HostWebViewHandler) == null)
+            {
+                await WaitUntil(end, "no MainPage is shown");
+            }
+
+            return handler;
+        }
+
+        /// <summary>The page's file input: prints the files it receives.</summary>
+        private sealed class FileInput : Java.Lang.Object, Android.Webkit.IValueCallback
+        {
+            public void OnReceiveValue(Java.Lang.Object value) =>
+                HostPlatform.Print($"file input receives {string.Join(", ", ((Java.Interop.JavaObjectArray<Java.Lang.Object>)value).Items)}");
+        }
+
+        private sealed class GetContentParams : Android.Webkit.WebChromeClient.FileChooserParams
+        {
+            public override Android.Content.Intent CreateIntent() => new Android.Content.Intent(Android.Content.Intent.ActionGetContent);
         }
 
         private static async Task WaitUntil(DateTime end, string failure)

@@ -49,15 +49,6 @@ namespace AndroidHost
 
             AppDomain.CurrentDomain.UnhandledException += (sender, e) => Crash(e.ExceptionObject);
             var hosted = HostedApp.Start(data, location);
-            // Each page is printed as the app shows it.
-            Application.Current.PropertyChanged += (sender, e) =>
-            {
-                if (e.PropertyName == nameof(Application.MainPage))
-                {
-                    HostPlatform.Print($"page: {HostedApp.Describe(hosted.CurrentPage)}");
-                }
-            };
-            HostPlatform.Print($"page: {HostedApp.Describe(hosted.CurrentPage)}");
             var end = DateTime.UtcNow.AddSeconds(seconds);
             var nextFix = DateTime.UtcNow.AddSeconds(1);
             var fixIndex = 0;

@@ -9,6 +9,8 @@ using LanvoTro.Tests.Server;
 using LanvoTro.UI;
 using LanvoTro.UI.Models;
 using LanvoTro.UI.Pages;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Maui.Controls;
 using Xunit;
 
@@ -59,18 +61,33 @@ namespace LanvoTro.Tests.Host
             return manager.BearerToken.RefreshToken;
         }
 
-        /// <summary>What the device shows while RUN goes: the host's printed lines.</summary>
-        private static async Task<string> PrintedAsync(Func<Task> run)
+        /// <summary>
+        /// Starts the app (signed in from saved settings when SIGNEDIN, then on its MainPage), lets the
+        /// person ACT, stops it, and returns what the device showed meanwhile: the host's printed lines.
+        /// </summary>
+        private async Task<string> RunAsync(bool signedIn, Func<HostedApp, Task> act, string location = null)
         {
+            if (signedIn)
+            {
+                SaveSignedInSettings(await IssuedRefreshTokenAsync());
+            }
+
             var console = Console.Out;
             var printed = new StringWriter();
             Console.SetOut(TextWriter.Synchronized(printed));
+            var hosted = HostedApp.Start(m_Data, location);
             try
             {
-                await run();
+                if (signedIn && location == null)
+                {
+                    Assert.IsType<MainPage>(await ShownAsync(hosted));
+                }
+
+                await act(hosted);
             }
             finally
             {
+                hosted.Stop();
                 Console.SetOut(console);
             }
 
@@ -165,22 +182,13 @@ namespace LanvoTro.Tests.Host
         [InlineData("deny", false)]
         public async Task The_location_disclosure_comes_before_the_permission_request_whose_answer_decides_whether_location_starts(string answer, bool starts)
         {
-            SaveSignedInSettings(await IssuedRefreshTokenAsync());
-            var printed = await PrintedAsync(async () =>
+            var printed = await RunAsync(true, async hosted =>
             {
-                var hosted = HostedApp.Start(m_Data, answer);
-                try
-                {
-                    await hosted.DoAsync("tap:OkButton");
-                    Assert.IsType<MainPage>(await hosted.WaitForPageAsync(p => p is MainPage, s_Wait));
-                    // The answer comes at once; the next heartbeat tick, 5 s on, starts location.
-                    await Task.Delay(8000);
-                }
-                finally
-                {
-                    hosted.Stop();
-                }
-            });
+                await hosted.DoAsync("tap:OkButton");
+                Assert.IsType<MainPage>(await hosted.WaitForPageAsync(p => p is MainPage, s_Wait));
+                // The answer comes at once; the next heartbeat tick, 5 s on, starts location.
+                await Task.Delay(8000);
+            }, answer);
 
             Assert.Equal(starts, printed.Contains("notification: SelnoRix: SelnoRix is sharing your location with your organization."));
         }
@@ -188,19 +196,11 @@ namespace LanvoTro.Tests.Host
         [Fact]
         public async Task Three_background_taps_show_the_share_button_which_shares_the_log_file()
         {
-            var printed = await PrintedAsync(async () =>
+            var printed = await RunAsync(false, async hosted =>
             {
-                var hosted = HostedApp.Start(m_Data);
-                try
-                {
-                    await hosted.DoAsync("tap:background");
-                    await hosted.DoAsync("tap:ShareLogFileButton");
-                    await Task.Delay(500);
-                }
-                finally
-                {
-                    hosted.Stop();
-                }
+                await hosted.DoAsync("tap:background");
+                await hosted.DoAsync("tap:ShareLogFileButton");
+                await Task.Delay(500);
             });
 
             Assert.Contains("share text \"Your SelnoRix logfile\"", printed);
@@ -209,22 +209,88 @@ namespace LanvoTro.Tests.Host
         [Fact]
         public async Task The_login_pages_links_open_outside_the_app()
         {
-            var printed = await PrintedAsync(async () =>
+            var printed = await RunAsync(false, async hosted =>
             {
-                var hosted = HostedApp.Start(m_Data);
-                try
-                {
-                    await hosted.DoAsync("tap:ForgotPasswordButton");
-                    await hosted.DoAsync("tap:LearnMoreButton");
-                }
-                finally
-                {
-                    hosted.Stop();
-                }
+                await hosted.DoAsync("tap:ForgotPasswordButton");
+                await hosted.DoAsync("tap:LearnMoreButton");
             });
 
             Assert.Contains("launcher opens https://account.example/Account/ResetPassword", printed);
             Assert.Contains("launcher opens https://learnmore.example/", printed);
+        }
+
+        [Fact]
+        public async Task A_link_to_another_host_opens_outside_and_the_logoff_link_signs_out()
+        {
+            Page shown = null;
+            var printed = await RunAsync(true, async hosted =>
+            {
+                await hosted.DoAsync("visit:https://other.example/page");
+                await hosted.DoAsync($"visit:{m_Server.BaseUrl}Account/LogOff");
+                shown = await ShownAsync(hosted);
+            });
+
+            Assert.Contains("launcher opens https://other.example/page", printed);
+            Assert.DoesNotContain("web view loads https://other.example", printed);
+            Assert.Equal("LoginPage error: \"\"", HostedApp.Describe(shown));
+            Assert.Equal((null, null), (SavedSettings().LoggedInUser, SavedSettings().RefreshToken));
+        }
+
+        [Fact]
+        public async Task A_posted_form_download_is_saved_to_the_cache_then_a_pdf_opens_and_other_files_are_shared()
+        {
+            var form = WebApplication.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            form.MapPost("/{name}", (string name) => Results.File(new byte[] { 1, 2, 3 }, name.EndsWith(".pdf") ? "application/pdf" : "text/csv", name));
+            await form.StartAsync();
+            try
+            {
+                var printed = await RunAsync(true, async hosted =>
+                {
+                    await hosted.DoAsync($"download:{form.Urls.First()}/form.pdf");
+                    await hosted.DoAsync($"download:{form.Urls.First()}/fields.csv");
+                    await Task.Delay(1000);
+                });
+
+                var cache = Path.Combine(m_Data, "cache");
+                Assert.Contains($"launcher opens file {Path.Combine(cache, "form.pdf")} (application/pdf, 3 bytes)", printed);
+                Assert.Contains($"share file {Path.Combine(cache, "fields.csv")} (text/csv, 3 bytes)", printed);
+            }
+            finally
+            {
+                await form.DisposeAsync();
+            }
+        }
+
+        [Fact]
+        public async Task The_portals_file_input_receives_the_file_picked_in_the_chooser()
+        {
+            var file = Path.Combine(Directory.CreateDirectory(m_Data).FullName, "report.txt");
+            File.WriteAllText(file, "report");
+
+            var printed = await RunAsync(true, hosted => hosted.DoAsync("upload:" + file));
+
+            Assert.Contains("file input receives " + new Uri(file).AbsoluteUri, printed);
+        }
+
+        [Fact]
+        public async Task Coming_back_to_the_app_on_the_map_injects_the_last_fix_again()
+        {
+            var printed = await RunAsync(true, async hosted =>
+            {
+                await hosted.DoAsync($"visit:{m_Server.BaseUrl}Map/MapMain");
+                var app = (LanvoTro.UI.App)Microsoft.Maui.Controls.Application.Current;
+                for (var end = DateTime.UtcNow + s_Wait; app.LastLocation == null && DateTime.UtcNow < end; await Task.Delay(500))
+                {
+                    hosted.GiveFix(41.5, -93.25);
+                }
+
+                await hosted.DoAsync("home");
+                Assert.True(app.Backgrounded);
+                await hosted.DoAsync("return");
+                await Task.Delay(500);
+            });
+
+            Assert.Contains("script: try { var loc = {\"location\":{\"latitude\":41.5", printed.Substring(printed.IndexOf("do: return")));
         }
     }
 }

@@ -65,8 +65,16 @@ namespace Android.App
         {
         }
 
+        /// <summary>
+        /// The activity that StartActivityForResult starts (the file chooser), as its answer to the
+        /// intent; the host program sets it. Unset, the request is cancelled.
+        /// </summary>
+        public static Func<Intent, (Result ResultCode, Intent Data)> ActivityForResult { get; set; }
+
         public void StartActivityForResult(Intent intent, int requestCode)
         {
+            var (resultCode, data) = ActivityForResult?.Invoke(intent) ?? (Result.Canceled, null);
+            OnActivityResult(requestCode, resultCode, data);
         }
 
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)

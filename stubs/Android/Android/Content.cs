@@ -118,14 +118,21 @@ namespace Android.Content
         }
     }
 
+    /// <summary>An intent keeps what is put in it: action, type, extras, categories, data, clip data.</summary>
     public class Intent : Java.Lang.Object
     {
+        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
         public const string ExtraLocalOnly = "android.intent.extra.LOCAL_ONLY";
 
         public Intent()
         {
+        }
+
+        public Intent(string action)
+        {
+            Action = action;
         }
 
         public Intent(Context packageContext, Type type)
@@ -135,15 +142,35 @@ namespace Android.Content
 
         internal Type ServiceType { get; }
 
+        public string Action { get; }
+
+        public string Type { get; private set; }
+
+        public IDictionary<string, bool> Extras { get; } = new Dictionary<string, bool>();
+
+        public ICollection<string> Categories { get; } = new List<string>();
+
         public ClipData ClipData { get; set; }
 
         public Android.Net.Uri Data { get; set; }
 
-        public Intent SetType(string type) => this;
+        public Intent SetType(string type)
+        {
+            Type = type;
+            return this;
+        }
 
-        public Intent PutExtra(string name, bool value) => this;
+        public Intent PutExtra(string name, bool value)
+        {
+            Extras[name] = value;
+            return this;
+        }
 
-        public Intent AddCategory(string category) => this;
+        public Intent AddCategory(string category)
+        {
+            Categories.Add(category);
+            return this;
+        }
     }
 
     public class ClipData : Java.Lang.Object
@@ -151,6 +178,13 @@ namespace Android.Content
         private readonly List<Item> m_Items = new List<Item>();
 
         public int ItemCount => m_Items.Count;
+
+        public static ClipData NewRawUri(string label, Android.Net.Uri uri)
+        {
+            var clipData = new ClipData();
+            clipData.m_Items.Add(new Item { Uri = uri });
+            return clipData;
+        }
 
         public Item GetItemAt(int index) => m_Items[index];
 

@@ -1,5 +1,5 @@
-// Stands in for Android.Webkit (the platform web view and its chrome client), Android.Net.Uri and
-// Android.Util.Log. The web view itself is the device's browser; nothing here renders a page.
+// Stands in for Android.Webkit (the platform web view: its settings, chrome client and address),
+// Android.Net.Uri and Android.Util.Log. The web view itself is the device's browser; nothing here renders a page.
 using Android.Content;
 
 namespace Android.Webkit
@@ -19,8 +19,11 @@ namespace Android.Webkit
         {
         }
 
+        public WebChromeClient WebChromeClient { get; private set; }
+
         public void SetWebChromeClient(WebChromeClient client)
         {
+            WebChromeClient = client;
         }
     }
 
@@ -75,6 +78,16 @@ namespace Android.Net
 {
     public class Uri : Java.Lang.Object
     {
+        private readonly string m_Text;
+
+        private Uri(string text)
+        {
+            m_Text = text;
+        }
+
+        public static Uri Parse(string uriString) => new Uri(uriString);
+
+        public override string ToString() => m_Text;
     }
 }
 
