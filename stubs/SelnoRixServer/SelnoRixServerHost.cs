@@ -25,7 +25,7 @@ namespace SelnoRixServer
     /// OAuth2ResponseContract as it is, other replies wrapped in StandardContract, errors as
     /// ErrorContract whose httpStatusCode is the reply's status (the client reads it from there).
     /// </summary>
-    public static class SelnoRixServerHost
+    public static partial class SelnoRixServerHost
     {
         /// <summary>The path base the app's <c>local-HOST:PORT/user</c> sign-in names; the root answers too.</summary>
         public const string PATH_BASE = "/SelnoRix.WebPlatform.Services.Web";
@@ -66,6 +66,8 @@ namespace SelnoRixServer
             app.MapPost("Account/Login", ctx => LoginAsync(ctx, state));
             app.MapGet("OpenAuth/TokenAuthorize", ctx => TokenAuthorizeAsync(ctx, state));
             app.MapGet("/", ctx => HomeAsync(ctx, state));
+            MapFileAreas(app, state);
+            MapPlatform(app, state);
             return app;
         }
 

@@ -1,4 +1,4 @@
-// Stands in for the SelnoRix web platform server: its accounts (from users.json) and what it keeps in memory.
+// Stands in for the SelnoRix web platform server: its accounts and the platform's data for each (from users.json), and what it keeps in memory.
 namespace SelnoRixServer
 {
     using System;
@@ -8,9 +8,18 @@ namespace SelnoRixServer
     using System.Linq;
     using System.Security.Cryptography;
     using System.Text;
+    using System.Threading;
+    using SelnoRix.WebPlatform.Services.Contracts;
+    using SelnoRix.WebPlatform.Services.Contracts.Accounts;
+    using SelnoRix.WebPlatform.Services.Contracts.Contacts;
     using SelnoRix.WebPlatform.Services.Contracts.Devices;
+    using SelnoRix.WebPlatform.Services.Contracts.FileRelay;
+    using SelnoRix.WebPlatform.Services.Contracts.ImportService;
+    using SelnoRix.WebPlatform.Services.Contracts.Licenses;
     using SelnoRix.WebPlatform.Services.Contracts.Registration;
+    using SelnoRix.WebPlatform.Services.Contracts.ThirdParty;
     using Newtonsoft.Json;
+    using Newtonsoft.Json.Linq;
 
     /// <summary>
     /// The users file: token lifetimes, users with their passwords, and the consumer key pairs.
@@ -28,11 +37,25 @@ namespace SelnoRixServer
         }
     }
 
+    /// <summary>
+    /// A user, and what the platform owns for the user: the account, partners, organizations,
+    /// allowed file types, the products and fields that transfers return (any JSON with a
+    /// "uniqueId"), SMS maintenance status, and the licences of the user's test agent accounts.
+    /// </summary>
     public class UserEntry
     {
         public string UserName { get; set; }
         public string Password { get; set; }
         public string DisplayName { get; set; }
+        public string Email { get; set; }
+        public string AccountName { get; set; }
+        public AllowedFileTypesContract AllowedFileTypes { get; set; }
+        public List<ContactContract> Partners { get; set; } = new List<ContactContract>();
+        public List<JohnDeereOrganizationContract> JohnDeereOrganizations { get; set; } = new List<JohnDeereOrganizationContract>();
+        public List<JObject> Products { get; set; } = new List<JObject>();
+        public List<JObject> Fields { get; set; } = new List<JObject>();
+        public List<SmsMaintenanceStatusContract> SmsMaintenanceStatus { get; set; } = new List<SmsMaintenanceStatusContract>();
+        public Dictionary<int, List<TestAgentLicenseContract>> TestAgentLicenses { get; set; } = new Dictionary<int, List<TestAgentLicenseContract>>();
     }
 
     public class ClientEntry
@@ -62,10 +85,54 @@ namespace SelnoRixServer
     }
 
     /// <summary>
+    /// A file in one of the user's file areas (FileRelay, CloudSync, DisplaySync).
+    /// </summary>
+    public class StoredFile
+    {
+        public Guid Id { get; set; }
+        public string Area { get; set; }
+        public string ContentType { get; set; }
+        public byte[] Content { get; set; }
+        public FileInformationContract Info { get; set; }
+    }
+
+    /// <summary>
+    /// A resumable upload between BeginUpload and FinalizeUpload: its blocks by offset.
+    /// </summary>
+    public class PendingUpload
+    {
+        public string UserName { get; set; }
+        public string Area { get; set; }
+        public ResumeFileUploadContract Contract { get; set; }
+        public ConcurrentDictionary<long, byte[]> Blocks { get; } = new ConcurrentDictionary<long, byte[]>();
+    }
+
+    /// <summary>
+    /// What the server keeps for one user: files, display and import-service registrations, work
+    /// requests' reported states, import worker heartbeats, and test agent accounts' licences
+    /// (starting from the users file).
+    /// </summary>
+    public class UserData
+    {
+        public UserData(UserEntry user)
+        {
+            Licenses = new ConcurrentDictionary<int, List<TestAgentLicenseContract>>(user.TestAgentLicenses.ToDictionary(a => a.Key, a => a.Value.ToList()));
+        }
+
+        public ConcurrentDictionary<Guid, StoredFile> Files { get; } = new ConcurrentDictionary<Guid, StoredFile>();
+        public ConcurrentDictionary<string, BaseContract> Registrations { get; } = new ConcurrentDictionary<string, BaseContract>();
+        public ConcurrentDictionary<Guid, string> WorkStates { get; } = new ConcurrentDictionary<Guid, string>();
+        public ConcurrentQueue<WorkHeartbeatContract> RoleHeartbeats { get; } = new ConcurrentQueue<WorkHeartbeatContract>();
+        public ConcurrentDictionary<int, List<TestAgentLicenseContract>> Licenses { get; }
+    }
+
+    /// <summary>
     /// The server's in-memory state; a test reads it from the app's services.
     /// </summary>
     public class ServerState
     {
+        private long m_LastRoleEventId;
+
         public ServerState(UsersFile users)
         {
             Users = users;
@@ -79,6 +146,18 @@ namespace SelnoRixServer
         public ConcurrentDictionary<string, DateTime> FormTokens { get; } = new ConcurrentDictionary<string, DateTime>();
         public ConcurrentDictionary<Guid, Registration> Registrations { get; } = new ConcurrentDictionary<Guid, Registration>();
         public ConcurrentQueue<MobileHeartbeatContract> Heartbeats { get; } = new ConcurrentQueue<MobileHeartbeatContract>();
+        public ConcurrentDictionary<string, UserData> UserData { get; } = new ConcurrentDictionary<string, UserData>();
+        public ConcurrentDictionary<string, PendingUpload> Uploads { get; } = new ConcurrentDictionary<string, PendingUpload>();
+
+        public UserData For(UserEntry user)
+        {
+            return UserData.GetOrAdd(user.UserName, _ => new UserData(user));
+        }
+
+        public long NextRoleEventId()
+        {
+            return Interlocked.Increment(ref m_LastRoleEventId);
+        }
 
         /// <summary>
         /// The client whose pair the Basic header carries (base64 of ASCII "public:private"), or null.
