@@ -11,7 +11,7 @@ public class CachingTests
 {
     public sealed class Box : BaseModel, IExpiringModel { public int V { get; set; } public bool IsExpired { get; set; } }
 
-    private static readonly TimeSpan Life = TimeSpan.FromMilliseconds(100);
+    private static readonly TimeSpan Life = TimeSpan.FromMilliseconds(500);
 
     [Fact]
     public void SimpleModelCache_reloads_after_its_life_and_maintenance_drops_stale_keys()
@@ -20,7 +20,7 @@ public class CachingTests
         var cache = new SimpleModelCache<int, Box>(k => new Box { V = ++loads }, Life);
         Assert.Same(cache.Get(1), cache[1]);
         cache.Get(2);
-        Thread.Sleep(130);
+        Thread.Sleep(Life + TimeSpan.FromMilliseconds(100));
 
         Assert.Equal(3, cache.Get(1).V);
         cache.PerformMaintenance();
@@ -60,7 +60,7 @@ public class CachingTests
         Assert.Null(await expiring.GetAsync("none"));
         Assert.Equal(2, clones);
         await maintained.GetAsync(1);
-        Thread.Sleep(130);
+        Thread.Sleep(Life + TimeSpan.FromMilliseconds(100));
         await maintained.GetAsync(2);
         simple.PerformMaintenance();
         Assert.Equal(0, simple.Count);
