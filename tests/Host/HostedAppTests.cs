@@ -254,6 +254,7 @@ namespace LanvoTro.Tests.Host
                 var cache = Path.Combine(m_Data, "cache");
                 Assert.Contains($"launcher opens file {Path.Combine(cache, "form.pdf")} (application/pdf, 3 bytes)", printed);
                 Assert.Contains($"share file {Path.Combine(cache, "fields.csv")} (text/csv, 3 bytes)", printed);
+                Assert.DoesNotContain("launcher opens lanvotro://", printed);
             }
             finally
             {

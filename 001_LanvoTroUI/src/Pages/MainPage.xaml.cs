@@ -232,6 +232,7 @@ namespace LanvoTro.UI.Pages
                         s_Log.Error($"Cannot open external link.\r\nURL: {requestUrlResult}\r\nSubject: {requestSubject}\r\nCookie: {requestCookieName}\r\nForm data: {requestFormData}\r\nResponse: {httpResponse}", ex);
                     }
                 });
+                return;
             }
 
             // A URL stays in the web view only if it is under the base URL, is not a PDF and is
