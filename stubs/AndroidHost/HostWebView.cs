@@ -33,6 +33,8 @@ namespace AndroidHost
         };
 
         private readonly List<string> m_History = new List<string>();
+        /// <summary>Guards the page's script context: scripts come from the app's threads and the person's actions.</summary>
+        private readonly object m_PageMutex = new object();
         private Engine m_Page = new Engine();
 
         public HostWebViewHandler()
@@ -61,7 +63,7 @@ namespace AndroidHost
             }
 
             PlatformView.Url = url;
-            lock (m_History)
+            lock (m_PageMutex)
             {
                 m_Page = new Engine();
             }
@@ -86,7 +88,7 @@ namespace AndroidHost
         public string Evaluate(string script)
         {
             var shown = string.Join(" ", script.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
-            lock (m_History)
+            lock (m_PageMutex)
             {
                 string result;
                 try

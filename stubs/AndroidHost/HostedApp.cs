@@ -125,7 +125,8 @@ namespace AndroidHost
             {
                 case "tap" when argument == "background":
                     // Three taps within the login page's two seconds.
-                    var area = (await ShownAsync<LoginPage>()).GetVisualTreeDescendants().OfType<BoxView>().First(b => b.GestureRecognizers.Count > 0);
+                    var login = await ShownAsync(() => CurrentPage as LoginPage, "no LoginPage is shown");
+                    var area = login.GetVisualTreeDescendants().OfType<BoxView>().First(b => b.GestureRecognizers.Count > 0);
                     for (var tap = 0; tap < 3; tap++)
                     {
                         Tap(area);
@@ -133,14 +134,7 @@ namespace AndroidHost
 
                     break;
                 case "tap":
-                    var end = DateTime.UtcNow + s_ActionWait;
-                    VisualElement element;
-                    while ((element = CurrentPage?.FindByName<VisualElement>(argument)) == null || !element.IsVisible)
-                    {
-                        await WaitUntil(end, $"{argument} is not shown");
-                    }
-
-                    Tap(element);
+                    Tap(await ShownAsync(() => CurrentPage?.FindByName<VisualElement>(argument) is { IsVisible: true } element ? element : null, $"{argument} is not shown"));
                     break;
                 case "visit":
                     (await WebViewShownAsync()).Navigate(argument, WebNavigationEvent.NewPage);
@@ -173,27 +167,25 @@ namespace AndroidHost
             }
         }
 
-        private async Task<TPage> ShownAsync<TPage>() where TPage : Page
+        private Task<HostWebViewHandler> WebViewShownAsync() =>
+            ShownAsync(() => (CurrentPage as MainPage)?.FindByName<WebView>("webView").Handler as HostWebViewHandler, "no MainPage is shown");
+
+        /// <summary>What FIND finds once the page shows it, waiting up to the action wait; then a TimeoutException saying FAILURE.</summary>
+        private static async Task<T> ShownAsync<T>(Func<T> find, string failure) where T : class
         {
             var end = DateTime.UtcNow + s_ActionWait;
-            while (!(CurrentPage is TPage))
+            T found;
+            while ((found = find()) == null)
             {
-                await WaitUntil(end, $"no {typeof(TPage).Name} is shown");
+                if (DateTime.UtcNow >= end)
+                {
+                    throw new TimeoutException(failure);
+                }
+
+                await Task.Delay(50);
             }
 
-            return (TPage)CurrentPage;
-        }
-
-        private async Task<HostWebViewHandler> WebViewShownAsync()
-        {
-            var end = DateTime.UtcNow + s_ActionWait;
-            HostWebViewHandler handler;
-            while ((handler = (CurrentPage as MainPage)?.FindByName<WebView>("webView").Handler as HostWebViewHandler) == null)
-            {
-                await WaitUntil(end, "no MainPage is shown");
-            }
-
-            return handler;
+            return found;
         }
 
         /// <summary>The page's file input: prints the files it receives.</summary>
@@ -206,16 +198,6 @@ namespace AndroidHost
         private sealed class GetContentParams : Android.Webkit.WebChromeClient.FileChooserParams
         {
             public override Android.Content.Intent CreateIntent() => new Android.Content.Intent(Android.Content.Intent.ActionGetContent);
-        }
-
-        private static async Task WaitUntil(DateTime end, string failure)
-        {
-            if (DateTime.UtcNow >= end)
-            {
-                throw new TimeoutException(failure);
-            }
-
-            await Task.Delay(50);
         }
 
         /// <summary>A button runs its Clicked and command; another view runs its tap gestures' commands.</summary>
