@@ -230,12 +230,24 @@ namespace BrateRel.Shared.Core
       }
 
       /// <summary>
-      /// The first item whose key is the largest, or default for an empty source.
+      /// The first item whose key is the largest, or default when the source is empty or no item's
+      /// key is above the key type's default; so a true/false key finds the first true item or nothing.
       /// </summary>
       public static TItem FirstMaxByOrDefault<TItem, TKey>([NotNull] this IEnumerable<TItem> source, [NotNull] Func<TItem, TKey> keySelector)
       {
          Guard.IsNotNull(keySelector, nameof(keySelector));
-         return source.MaxBy(keySelector);
+         TItem best = default(TItem);
+         TKey bestKey = default(TKey);
+         foreach (TItem item in source)
+         {
+            TKey key = keySelector(item);
+            if (Comparer<TKey>.Default.Compare(key, bestKey) > 0)
+            {
+               best = item;
+               bestKey = key;
+            }
+         }
+         return best;
       }
    }
 }

@@ -1,7 +1,7 @@
 // Stands in for Android's part in running the app: creates MainApplication (which builds the MAUI
 // app and so App) and MainActivity, calls their lifecycle, and does what a person at the device
 // would: reads the page shown, types into the login page, moves the device (location fixes), and does
-// the actions of shared/DESIGN.md's "The person at the device" (DoAsync).
+// the actions of the README's "What the person at the device does" (DoAsync).
 using System;
 using System.Linq;
 using System.Threading;
@@ -111,6 +111,9 @@ namespace AndroidHost
             entries.First(e => e.IsPassword).Text = password;
             ((IButtonController)page.FindByName<Button>("LoginButtonId")).SendClicked();
         }
+
+        /// <summary>The actions DoAsync knows, by the name before any ':'.</summary>
+        public static readonly string[] ActionNames = { "tap", "visit", "back", "download", "upload", "home", "return" };
 
         /// <summary>
         /// Does ACTION as a person would, once the page it acts on is shown: tap:NAME, tap:background,

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using LanvoTro.UI.Pages;
@@ -29,7 +30,10 @@ namespace AndroidHost
                     case "--user": user = value; break;
                     case "--password": password = value; break;
                     case "--location" when value == "allow" || value == "deny": location = value; break;
-                    case "--do": actions.Add(value); break;
+                    case "--do" when HostedApp.ActionNames.Contains(value.Split(':')[0]): actions.Add(value); break;
+                    case "--do":
+                        Console.Error.WriteLine($"unknown action {value}");
+                        return 2;
                     case "--seconds": seconds = int.Parse(value, CultureInfo.InvariantCulture); break;
                     case "--fix":
                         var parts = value.Split(',');

@@ -32,7 +32,7 @@ namespace SelnoRixServer
     {
         private const string SELNORIX_VERSION = "1.0.0";
 
-        /// <summary>The import service's work report steps; each records its name as the work request's state.</summary>
+        /// <summary>The import service's work report steps; each answers with its name.</summary>
         private static readonly string[] s_WorkSteps =
         {
             "ValidateWork", "WorkRequestDownloadedAndProcessingStarted", "WorkRequestIsBeingProcessed", "WorkRequestDataGenerationComplete",
@@ -138,11 +138,6 @@ namespace SelnoRixServer
 
             // As with the mobile device, a display without a serial number has nothing to be registered by.
             var registered = !string.IsNullOrWhiteSpace(display.SerialNumber);
-            if (registered)
-            {
-                state.For(grant.User).Registrations["display/" + display.SerialNumber] = display;
-            }
-
             await ReplyAsync(ctx,
                 new RegistrationResponseContract
                 {
@@ -160,7 +155,6 @@ namespace SelnoRixServer
                 return;
             }
 
-            state.For(grant.User).Registrations["importService/" + role.RoleId] = role;
             var reply = new RoleRegistrationResponseContract
             {
                 IsRegistered = true, RoleEventId = state.NextRoleEventId(), ConsumerName = grant.Client.Name,
@@ -178,7 +172,6 @@ namespace SelnoRixServer
                 return;
             }
 
-            state.For(grant.User).WorkStates[report.ReportId] = step;
             await ReplyAsync(ctx, new WorkResponseContract(WorkResponseType.Valid) { ResponseMessage = step },
                 $"WORK REPORT user={grant.User.UserName} report={report.ReportId} file={report.FileUniqueId} state={step}");
         }
@@ -191,7 +184,6 @@ namespace SelnoRixServer
                 return;
             }
 
-            state.For(grant.User).RoleHeartbeats.Enqueue(heartbeat);
             await ReplyAsync(ctx, heartbeat,
                 $"IMPORT WORKER HEARTBEAT user={grant.User.UserName} roleEvent={heartbeat.RoleEventId} task={heartbeat.TaskName} success={heartbeat.IsSuccess} time={heartbeat.ProcessDate:o}");
         }

@@ -9,12 +9,10 @@ namespace SelnoRixServer
     using System.Security.Cryptography;
     using System.Text;
     using System.Threading;
-    using SelnoRix.WebPlatform.Services.Contracts;
     using SelnoRix.WebPlatform.Services.Contracts.Accounts;
     using SelnoRix.WebPlatform.Services.Contracts.Contacts;
     using SelnoRix.WebPlatform.Services.Contracts.Devices;
     using SelnoRix.WebPlatform.Services.Contracts.FileRelay;
-    using SelnoRix.WebPlatform.Services.Contracts.ImportService;
     using SelnoRix.WebPlatform.Services.Contracts.Licenses;
     using SelnoRix.WebPlatform.Services.Contracts.Registration;
     using SelnoRix.WebPlatform.Services.Contracts.ThirdParty;
@@ -108,9 +106,8 @@ namespace SelnoRixServer
     }
 
     /// <summary>
-    /// What the server keeps for one user: files, display and import-service registrations, work
-    /// requests' reported states, import worker heartbeats, and test agent accounts' licences
-    /// (starting from the users file).
+    /// What the server keeps for one user: files and test agent accounts' licences (starting from
+    /// the users file).
     /// </summary>
     public class UserData
     {
@@ -120,9 +117,6 @@ namespace SelnoRixServer
         }
 
         public ConcurrentDictionary<Guid, StoredFile> Files { get; } = new ConcurrentDictionary<Guid, StoredFile>();
-        public ConcurrentDictionary<string, BaseContract> Registrations { get; } = new ConcurrentDictionary<string, BaseContract>();
-        public ConcurrentDictionary<Guid, string> WorkStates { get; } = new ConcurrentDictionary<Guid, string>();
-        public ConcurrentQueue<WorkHeartbeatContract> RoleHeartbeats { get; } = new ConcurrentQueue<WorkHeartbeatContract>();
         public ConcurrentDictionary<int, List<TestAgentLicenseContract>> Licenses { get; }
     }
 

@@ -17,7 +17,7 @@ using Xunit;
 namespace LanvoTro.Tests.Host
 {
     /// <summary>
-    /// A1 to A4, A7, A9 to A11: the app started by stubs/AndroidHost as Android starts it, against the
+    /// A1 to A4, A6 to A11: the app started by stubs/AndroidHost as Android starts it, against the
     /// server stand-in, and a person's actions at the device.
     /// </summary>
     [Collection(AppCollection.NAME)]

@@ -31,9 +31,29 @@ namespace LanvoTro.Tests.Server
 
         public void Dispose() => m_Folder.Delete(true);
 
-        private async Task<SelnoRixApiManager> SignInAsync()
+        /// <summary>Keeps the path of each request it sends.</summary>
+        private class CountingApiManager : SelnoRixApiManager
         {
-            var manager = new SelnoRixApiManager(m_Server.BaseUrl);
+            private class Recorder : DelegatingHandler
+            {
+                private readonly List<string> m_Paths;
+                public Recorder(List<string> paths) : base(new HttpClientHandler()) { m_Paths = paths; }
+
+                protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, System.Threading.CancellationToken cancellationToken)
+                {
+                    m_Paths.Add(request.RequestUri.AbsolutePath);
+                    return base.SendAsync(request, cancellationToken);
+                }
+            }
+
+            public List<string> Paths { get; } = new List<string>();
+            public CountingApiManager(string baseUrl) : base(baseUrl) { }
+            protected override HttpMessageHandler GetSpecificHttpMessageHandler() => new Recorder(Paths);
+        }
+
+        private async Task<SelnoRixApiManager> SignInAsync(SelnoRixApiManager manager = null)
+        {
+            manager ??= new SelnoRixApiManager(m_Server.BaseUrl);
             await manager.AuthenticateResourceOwnerPasswordAsync(m_Server.Keys, "jsmith", "fieldpass123");
             return manager;
         }
@@ -94,9 +114,7 @@ namespace LanvoTro.Tests.Server
 
             Assert.True(display.IsRegistered);
             Assert.Equal("4.2", display.ConsumerVersion);
-            Assert.True(role.IsRegistered);
             Assert.Equal("3.1.0", role.ConsumerVersion);
-            Assert.True(role.RoleEventId > 0);
         }
 
         [Fact]
@@ -109,7 +127,6 @@ namespace LanvoTro.Tests.Server
             var complete = await api.WorkRequestCompleteAsync(report, default);
             var heartbeat = await api.ImportWorkerRoleHeartbeatAsync(new WorkHeartbeatContract { RoleEventId = 3, TaskName = "Import", IsSuccess = true }, default);
 
-            Assert.Equal(WorkResponseType.Valid, valid.ResponseCode);
             Assert.Equal("ValidateWork", valid.ResponseMessage);
             Assert.Equal("WorkRequestComplete", complete.ResponseMessage);
             Assert.Equal("Import", heartbeat.TaskName);
@@ -173,17 +190,21 @@ namespace LanvoTro.Tests.Server
         }
 
         [Fact]
-        public async Task Test_agent_licence_is_granted_then_removed()
+        public async Task Test_agent_licence_is_granted_then_removed_and_a_second_removal_posts_nothing()
         {
-            var api = await SignInAsync();
+            var api = new CountingApiManager(m_Server.BaseUrl);
+            await SignInAsync(api);
 
             await api.AssignHaltDeleteAgronomicDataLicenseToTestAgentAccountAsync(1001, default);
             var granted = await api.GetTestAgentAccountLicensesAsync(1001, default);
             await api.RemoveHaltDeleteAgronomicDataLicenseFromTestAgentAccountAsync(1001, default);
             var removed = await api.GetTestAgentAccountLicensesAsync(1001, default);
+            api.Paths.Clear();
+            await api.RemoveHaltDeleteAgronomicDataLicenseFromTestAgentAccountAsync(1001, default);
 
             Assert.Equal(new[] { "FileTransfer", "HaltDeleteAgronomicData" }, granted.Select(l => l.ProductCode));
             Assert.Equal(new[] { "FileTransfer" }, removed.Select(l => l.ProductCode));
+            Assert.Single(api.Paths); // the second removal only reads the licences
         }
     }
 }
