@@ -85,23 +85,9 @@ namespace AndroidHost
             m_Instrumentation.CallActivityOnDestroy(Activity);
         }
 
-        /// <summary>Waits until the app shows a page other than the start-up wait page.</summary>
-        public async Task<Page> WaitForPageAsync(Func<Page, bool> isWanted, TimeSpan timeout)
-        {
-            var end = DateTime.UtcNow + timeout;
-            while (DateTime.UtcNow < end)
-            {
-                var page = CurrentPage;
-                if (page != null && isWanted(page))
-                {
-                    return page;
-                }
-
-                await Task.Delay(50);
-            }
-
-            return CurrentPage;
-        }
+        /// <summary>Waits up to TIMEOUT until the app shows a page that IS_WANTED; then the page shown.</summary>
+        public async Task<Page> WaitForPageAsync(Func<Page, bool> isWanted, TimeSpan timeout) =>
+            await FindAsync(() => CurrentPage is { } page && isWanted(page) ? page : null, timeout) ?? CurrentPage;
 
         /// <summary>Types the name and password into the login page's fields and taps its login button.</summary>
         public void SignIn(LoginPage page, string user, string password)
@@ -174,17 +160,16 @@ namespace AndroidHost
             ShownAsync(() => (CurrentPage as MainPage)?.FindByName<WebView>("webView").Handler as HostWebViewHandler, "no MainPage is shown");
 
         /// <summary>What FIND finds once the page shows it, waiting up to the action wait; then a TimeoutException saying FAILURE.</summary>
-        private static async Task<T> ShownAsync<T>(Func<T> find, string failure) where T : class
-        {
-            var end = DateTime.UtcNow + s_ActionWait;
-            T found;
-            while ((found = find()) == null)
-            {
-                if (DateTime.UtcNow >= end)
-                {
-                    throw new TimeoutException(failure);
-                }
+        private static async Task<T> ShownAsync<T>(Func<T> find, string failure) where T : class =>
+            await FindAsync(find, s_ActionWait) ?? throw new TimeoutException(failure);
 
+        /// <summary>What FIND finds, asking again every 50 ms for up to TIMEOUT; then null.</summary>
+        private static async Task<T> FindAsync<T>(Func<T> find, TimeSpan timeout) where T : class
+        {
+            var end = DateTime.UtcNow + timeout;
+            T found;
+            while ((found = find()) == null && DateTime.UtcNow < end)
+            {
                 await Task.Delay(50);
             }
 

@@ -248,7 +248,7 @@ namespace SelnoRixServer
         /// </summary>
         private static Task ActiveMapAsync(HttpContext ctx, ServerState state, Grant grant)
         {
-            var devices = state.Registrations.Values.Where(r => r.UserName == grant.User.UserName && r.LastHeartbeat != null).ToList();
+            var devices = state.ActiveDevices(grant.User.UserName);
             return ReplyAsync(ctx,
                 new RealTimeMapInformationContract
                 {

@@ -170,7 +170,7 @@ namespace SelnoRixServer
                     ExpirationDate = DateTime.UtcNow.AddYears(1),
                     ConsumerName = grant.Client.Name,
                     ConsumerVersion = device.MobileVersion,
-                    SelnoRixVersion = "1.0.0"
+                    SelnoRixVersion = SELNORIX_VERSION
                 }
             });
         }
@@ -202,9 +202,7 @@ namespace SelnoRixServer
             {
                 Data = new ActiveDevicesResponseContract
                 {
-                    ActiveMobileDevices = state.Registrations.Values
-                        .Where(r => r.UserName == grant.User.UserName && r.LastHeartbeat != null)
-                        .Select(r => r.LastHeartbeat).ToList(),
+                    ActiveMobileDevices = state.ActiveDevices(grant.User.UserName).Select(r => r.LastHeartbeat).ToList(),
                     ActiveDevicesThreshold = heartbeat.ActiveDevicesThreshold,
                     SelnoRixVersion = new VersionContract(1, 0, 0)
                 }

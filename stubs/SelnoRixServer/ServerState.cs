@@ -204,6 +204,12 @@ namespace SelnoRixServer
             return Convert.ToHexString(RandomNumberGenerator.GetBytes(32)).ToLowerInvariant();
         }
 
+        /// <summary>The user's devices that have sent a heartbeat.</summary>
+        public List<Registration> ActiveDevices(string userName)
+        {
+            return Registrations.Values.Where(r => r.UserName == userName && r.LastHeartbeat != null).ToList();
+        }
+
         /// <summary>
         /// The app's heartbeat carries no UniqueId, only the device fields it registered with: a
         /// given UniqueId is matched, otherwise the user's latest registration with the same fields.

@@ -51,13 +51,6 @@ namespace LanvoTro.Tests.Server
             protected override HttpMessageHandler GetSpecificHttpMessageHandler() => new Recorder(Paths);
         }
 
-        private async Task<SelnoRixApiManager> SignInAsync(SelnoRixApiManager manager = null)
-        {
-            manager ??= new SelnoRixApiManager(m_Server.BaseUrl);
-            await manager.AuthenticateResourceOwnerPasswordAsync(m_Server.Keys, "jsmith", "fieldpass123");
-            return manager;
-        }
-
         private FileInfo WriteFile(string name, int size)
         {
             var path = Path.Combine(m_Folder.FullName, name);
@@ -76,7 +69,7 @@ namespace LanvoTro.Tests.Server
         [Fact]
         public async Task File_areas_take_single_collection_and_resumable_uploads_and_give_them_back()
         {
-            var api = await SignInAsync();
+            var api = await m_Server.SignInAsync();
             var big = WriteFile("field log.bin", 2500); // three blocks of at most 1024 bytes
             var single = Upload();
             single.MetadataContract = new FileMetadataContract { Tags = new List<MetadataTagContract>(), BoundingBox = "POLYGON((0 0,1 0,1 1,0 0))" };
@@ -104,7 +97,7 @@ namespace LanvoTro.Tests.Server
         [Fact]
         public async Task Display_and_import_service_registrations_are_accepted()
         {
-            var api = await SignInAsync();
+            var api = await m_Server.SignInAsync();
 
             var display = await api.PerformDisplayRegistrationAsync(new BrateRelDisplayRegistrationContract { DisplayName = "Cab", SerialNumber = "VX-1001", ProductId = "Viper4", FirmwareVersion = "4.2" });
             var role = await api.PerformSmsImportServiceRegistrationAsync(new SmsImportServiceRegistrationContract
@@ -120,7 +113,7 @@ namespace LanvoTro.Tests.Server
         [Fact]
         public async Task Import_service_work_reports_answer_with_the_state_reported()
         {
-            var api = await SignInAsync();
+            var api = await m_Server.SignInAsync();
             var report = new WorkReportContract { ReportId = Guid.NewGuid(), AccountId = 7, Category = "AgData", FileId = 42, FileUniqueId = Guid.NewGuid(), FileSize = 100 };
 
             var valid = await api.ValidateWorkRequestAsync(report, default);
@@ -135,7 +128,7 @@ namespace LanvoTro.Tests.Server
         [Fact]
         public async Task Partners_verify_and_a_stranger_is_not_found()
         {
-            var api = await SignInAsync();
+            var api = await m_Server.SignInAsync();
 
             var partners = (await api.GetPartnersAsync()).Partners;
             var partner = await api.GetContactVerificationResponseAsync(partners[1].UniqueId);
@@ -153,7 +146,7 @@ namespace LanvoTro.Tests.Server
         [Fact]
         public async Task Transfers_and_the_real_time_map_answer_from_the_users_file_heartbeats_and_stored_files()
         {
-            var api = await SignInAsync();
+            var api = await m_Server.SignInAsync();
             var device = new SelnoRixMobileRegistrationContract { Name = "Map phone", UniqueId = Guid.NewGuid(), MobileVersion = "1.0" };
             await api.PerformMobileDeviceRegistrationAsync(device);
             await api.ExecuteApiRequestAsync<ActiveDevicesResponseContract>("api/Telematics/MobileHeartbeat", HttpMethod.Post, new MobileHeartbeatContract { UniqueId = device.UniqueId, Position = "POINT(-93.5 41.6)" });
@@ -176,7 +169,7 @@ namespace LanvoTro.Tests.Server
         [Fact]
         public async Task Diagnostics_say_who_is_signed_in_and_each_SMS_maintenance_status()
         {
-            var api = await SignInAsync();
+            var api = await m_Server.SignInAsync();
 
             var hello = await api.GetHelloWorldContractAsync(default);
             var basic = await api.GetSmsBasicMaintenanceStatusAsync();
@@ -193,7 +186,7 @@ namespace LanvoTro.Tests.Server
         public async Task Test_agent_licence_is_granted_then_removed_and_a_second_removal_posts_nothing()
         {
             var api = new CountingApiManager(m_Server.BaseUrl);
-            await SignInAsync(api);
+            await m_Server.SignInAsync(api);
 
             await api.AssignHaltDeleteAgronomicDataLicenseToTestAgentAccountAsync(1001, default);
             var granted = await api.GetTestAgentAccountLicensesAsync(1001, default);

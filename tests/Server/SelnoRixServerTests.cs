@@ -32,6 +32,14 @@ namespace LanvoTro.Tests.Server
             BaseUrl = App.Urls.First() + SelnoRixServerHost.PATH_BASE + "/";
         }
 
+        /// <summary>MANAGER (a new one when null) signed in as jsmith.</summary>
+        public async Task<SelnoRixApiManager> SignInAsync(SelnoRixApiManager manager = null)
+        {
+            manager ??= new SelnoRixApiManager(BaseUrl);
+            await manager.AuthenticateResourceOwnerPasswordAsync(Keys, "jsmith", "fieldpass123");
+            return manager;
+        }
+
         public async Task DisposeAsync()
         {
             await App.StopAsync();
@@ -53,13 +61,6 @@ namespace LanvoTro.Tests.Server
         public SelnoRixServerTests(ServerFixture server)
         {
             m_Server = server;
-        }
-
-        private async Task<SelnoRixApiManager> SignInAsync()
-        {
-            var manager = new SelnoRixApiManager(m_Server.BaseUrl);
-            await manager.AuthenticateResourceOwnerPasswordAsync(m_Server.Keys, "jsmith", "fieldpass123");
-            return manager;
         }
 
         private static MobileHeartbeatContract Heartbeat(string name) => new MobileHeartbeatContract
@@ -84,7 +85,7 @@ namespace LanvoTro.Tests.Server
         [Fact]
         public async Task Refresh_token_sign_in_raises_the_event_with_the_new_refresh_token()
         {
-            var first = await SignInAsync();
+            var first = await m_Server.SignInAsync();
             var oldRefresh = first.BearerToken.RefreshToken;
             var manager = new SelnoRixApiManager(m_Server.BaseUrl);
             string carried = null;
@@ -112,7 +113,7 @@ namespace LanvoTro.Tests.Server
                 "wrong password" => () => manager.AuthenticateResourceOwnerPasswordAsync(m_Server.Keys, "jsmith", "wrong"),
                 "wrong consumer key" => () => manager.AuthenticateResourceOwnerPasswordAsync(new ConsumerKeyData("<CONSUMER_PUBLIC_KEY>", "bad"), "jsmith", "fieldpass123"),
                 "unknown refresh token" => () => manager.AuthenticateRefreshTokenAsync(m_Server.Keys, "no-such-token", CancellationToken.None),
-                _ => async () => await (await SignInAsync()).ExecuteApiRequestAsync<ActiveDevicesResponseContract>("api/Telematics/MobileHeartbeat", HttpMethod.Post, Heartbeat("never registered"))
+                _ => async () => await (await m_Server.SignInAsync()).ExecuteApiRequestAsync<ActiveDevicesResponseContract>("api/Telematics/MobileHeartbeat", HttpMethod.Post, Heartbeat("never registered"))
             };
 
             var e = await Assert.ThrowsAsync<ApiResponseException>(call);
@@ -125,7 +126,7 @@ namespace LanvoTro.Tests.Server
         [Fact]
         public async Task Registered_device_heartbeat_is_recorded_by_the_server()
         {
-            var manager = await SignInAsync();
+            var manager = await m_Server.SignInAsync();
             var device = new SelnoRixMobileRegistrationContract { Name = "Pixel", UniqueId = Guid.NewGuid(), MobileVersion = "1.0", DeviceManufacturer = "Google", DeviceModel = "P7", DeviceVersion = "14" };
 
             var registration = await manager.PerformMobileDeviceRegistrationAsync(device);
@@ -143,7 +144,7 @@ namespace LanvoTro.Tests.Server
         [InlineData("stale", -60)]  // the token is past its expiry: refreshed before sending
         public async Task Bad_or_expired_bearer_token_is_refreshed_transparently(string bearer, int expiresInMinutes)
         {
-            var refreshToken = (await SignInAsync()).BearerToken.RefreshToken;
+            var refreshToken = (await m_Server.SignInAsync()).BearerToken.RefreshToken;
             var manager = new SelnoRixApiManager(m_Server.BaseUrl);
             var refreshed = false;
             manager.RefreshTokenEvent += (o, e) => refreshed = true;
