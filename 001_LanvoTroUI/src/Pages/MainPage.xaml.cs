@@ -63,7 +63,9 @@ namespace LanvoTro.UI.Pages
 
             InitializeComponent();
 
+#if DEBUG
             Android.Webkit.WebView.SetWebContentsDebuggingEnabled(true);
+#endif
 
             LoginAndRedirectWebView();
         }
