@@ -151,6 +151,19 @@ namespace LanvoTro.Tests.Host
         }
 
         [Fact]
+        public async Task Leaving_the_app_during_the_start_up_sign_in_does_not_crash_it()
+        {
+            SaveSignedInSettings(await IssuedRefreshTokenAsync());
+            var hosted = HostedApp.Start(m_Data);
+            hosted.Stop();
+
+            // The sign-in still ends; the heartbeat thread that starts after it is stopped here.
+            Assert.IsType<MainPage>(await ShownAsync(hosted));
+            await Task.Delay(500);
+            hosted.Activity.StopHeartbeatThread();
+        }
+
+        [Fact]
         public async Task A_fix_given_to_the_device_reaches_the_server_as_a_heartbeat_with_the_devices_fields()
         {
             SaveSignedInSettings(await IssuedRefreshTokenAsync());

@@ -510,7 +510,7 @@ namespace LanvoTro.UI.Platforms.Android
         public void StopHeartbeatThread()
         {
             // This does nothing once the thread has already finished.
-            if (!this.m_HeartbeatThread.IsAlive)
+            if (this.m_HeartbeatThread == null || !this.m_HeartbeatThread.IsAlive)
             {
                 return;
             }
