@@ -11,6 +11,7 @@ namespace Android
             public const string Camera = "android.permission.CAMERA";
             public const string PostNotifications = "android.permission.POST_NOTIFICATIONS";
             public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";
+            public const string RecordAudio = "android.permission.RECORD_AUDIO";
             public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
         }
     }

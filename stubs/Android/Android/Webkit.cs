@@ -63,9 +63,14 @@ namespace Android.Webkit
 
     public abstract class PermissionRequest : Java.Lang.Object
     {
+        public const string ResourceAudioCapture = "android.webkit.resource.AUDIO_CAPTURE";
+        public const string ResourceVideoCapture = "android.webkit.resource.VIDEO_CAPTURE";
+
         public abstract string[] GetResources();
 
         public abstract void Grant(string[] resources);
+
+        public abstract void Deny();
     }
 
     public interface IValueCallback

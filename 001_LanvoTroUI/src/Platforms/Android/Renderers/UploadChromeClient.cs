@@ -39,7 +39,29 @@ namespace LanvoTro.UI.Platforms.Android.Renderers
         {
             global::Android.Util.Log.Debug("UploadChromeClient", "Request permission for " + string.Join(",", request.GetResources()));
 
-            request.Grant(request.GetResources());
+            var grantedResources = new List<string>();
+            foreach (var resource in request.GetResources())
+            {
+                if (resource == PermissionRequest.ResourceVideoCapture
+                    && m_Context.CheckSelfPermission(global::Android.Manifest.Permission.Camera) == global::Android.Content.PM.Permission.Granted)
+                {
+                    grantedResources.Add(resource);
+                }
+                else if (resource == PermissionRequest.ResourceAudioCapture
+                    && m_Context.CheckSelfPermission(global::Android.Manifest.Permission.RecordAudio) == global::Android.Content.PM.Permission.Granted)
+                {
+                    grantedResources.Add(resource);
+                }
+            }
+
+            if (grantedResources.Count > 0)
+            {
+                request.Grant(grantedResources.ToArray());
+            }
+            else
+            {
+                request.Deny();
+            }
         }
 
         public override bool OnShowFileChooser(global::Android.Webkit.WebView webView, IValueCallback filePathCallback, WebChromeClient.FileChooserParams fileChooserParams)
