@@ -125,6 +125,10 @@ namespace Android.App
             NotificationManager.Show(id, notification);
         }
 
+        public void StopForeground(StopForegroundFlags flags)
+        {
+        }
+
         public void StopSelf()
         {
             lock (s_RunningServices)
@@ -165,6 +169,11 @@ namespace Android.App
     {
         NotSticky = 2,
         Sticky = 1,
+    }
+
+    public enum StopForegroundFlags
+    {
+        Remove = 1,
     }
 
     [Flags]

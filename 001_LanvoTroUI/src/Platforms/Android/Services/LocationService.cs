@@ -355,6 +355,7 @@ namespace LanvoTro.UI.Platforms.Android.Services
             // non-null on all platforms.).
             if (OperatingSystem.IsAndroidVersionAtLeast(26) && notificationManager != null)
             {
+                StopForeground(StopForegroundFlags.Remove);
                 notificationManager.DeleteNotificationChannel(NOTIFICATION_CHANNEL_ID);
             }
 
