@@ -254,9 +254,12 @@ namespace LanvoTro.UI
                 var lastSlashPosition = afterDash.LastIndexOfAny(directorySeparatorChars);
                 // Searches backward from just before the last separator, so it finds the separator
                 // before the one at lastSlashPosition.
-                var secondToLastSlashPosition = afterDash.LastIndexOfAny(directorySeparatorChars, lastSlashPosition - 1);
-                BaseUrl = afterDash.Substring(0, secondToLastSlashPosition);
-                return afterDash.Substring(secondToLastSlashPosition + 1);
+                var secondToLastSlashPosition = lastSlashPosition > 0 ? afterDash.LastIndexOfAny(directorySeparatorChars, lastSlashPosition - 1) : -1;
+                if (secondToLastSlashPosition >= 0)
+                {
+                    BaseUrl = afterDash.Substring(0, secondToLastSlashPosition);
+                    return afterDash.Substring(secondToLastSlashPosition + 1);
+                }
             }
 
             // With a count of 2 there are at most two parts, so the environment is the text before

@@ -47,6 +47,7 @@ namespace LanvoTro.Tests.App
         [InlineData("url-http://{host}/field/jsmith", "http://{host}", "field/jsmith")]
         [InlineData("jsmith", "https://www.fieldportal.example", null)]
         [InlineData("zz/jsmith", "https://www.fieldportal.example", null)]
+        [InlineData("url-jsmith", "https://www.fieldportal.example", null)]
         public async Task User_name_picks_the_server_and_the_name_sent(string input, string baseUrl, string userAtServer)
         {
             var app = new FakeNativeApp();
