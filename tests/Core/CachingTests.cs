@@ -48,11 +48,11 @@ public class CachingTests
     [Fact]
     public async Task Async_caches_load_once_reload_expired_and_evict_stale()
     {
-        int loads = 0, clones = 0;
+        int loads = 0, clones = 0, failures = 0;
         var simple = new AsyncSimpleModelCache<int, Box>(k => Task.FromResult(new Box { V = ++loads }), Life);
         var expiring = new AsyncSimpleExpiringModelCache<string, Box>(k => Task.FromResult(k == "none" ? null : new Box { V = ++loads }));
         expiring.EnableFlyWeightKeyUsage(k => { clones++; return k; });
-        var maintained = new AsyncSelfMaintainingCache<int, Box>(k => Task.FromResult(new Box { V = k }), Life, null);
+        var maintained = new AsyncSelfMaintainingCache<int, Box>(k => k == 0 && failures++ == 0 ? Task.FromException<Box>(new TimeoutException()) : Task.FromResult(new Box { V = k }), Life, null);
 
         Assert.Same(await simple.GetAsync(1), await simple.GetAsync(1));
         (await expiring.GetAsync("a")).IsExpired = true;
@@ -65,6 +65,9 @@ public class CachingTests
         simple.PerformMaintenance();
         Assert.Equal(0, simple.Count);
         Assert.Equal(1, maintained.Count);
+        // A failed load is not kept: the next get loads the key again.
+        await Assert.ThrowsAsync<TimeoutException>(() => maintained.GetAsync(0));
+        Assert.Equal(0, (await maintained.GetAsync(0)).V);
     }
 
     [Fact]

@@ -148,11 +148,20 @@ namespace BrateRel.Shared.Core.Caching
 			);
 
 			// The key is queued only after the load succeeds. A faulted load throws at the await
-			// and is never queued, so its faulted task stays cached until GetAsync sees that it
-			// has expired.
+			// and is never queued, so its entry is removed from the map and the next call loads
+			// the key again.
 			m_GetValueOnCacheMissFunction = async ( TKey key ) =>
 			{
-				var result = await getValueOnCacheMissFunction( key );
+				TValue result;
+				try
+				{
+					result = await getValueOnCacheMissFunction( key );
+				}
+				catch
+				{
+					m_KeyValueMap.TryRemove( key, out CacheItem _ );
+					throw;
+				}
 				m_KeysToMaintain.Enqueue( key );
 				return result;
 			};
