@@ -19,6 +19,7 @@ public class CollectionTests
         lists.AddItem(2, 5);
 
         Assert.Equal(new[] { 3, 6 }, map.GetValidKeys());
+        Assert.False(map.ContainsKey(0));
         Assert.Throws<InvalidOperationException>(() => map.Add(3, "x"));
         Assert.True(map.Remove(3) && !map.Remove(3) && !map.TryGetValue(3, out _));
         Assert.Equal(5, new FastLookupItemMap<int>(4).Count);

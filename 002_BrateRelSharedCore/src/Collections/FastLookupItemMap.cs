@@ -36,7 +36,10 @@ namespace BrateRel.Shared.Core.Collections
 
 			m_BackingList = new List< TItem >( maxKeyValue + 1 );
 			m_IsReadOnly = false;
-			m_ItemComparer = defaultComparer ?? Comparer< TItem >.Default;
+			m_ItemComparer = defaultComparer
+			                 ?? (typeof(IComparable< TItem >).IsAssignableFrom( typeof(TItem) ) || typeof(IComparable).IsAssignableFrom( typeof(TItem) )
+				                 ? Comparer< TItem >.Default
+				                 : Comparer< TItem >.Create( ( a, b ) => EqualityComparer< TItem >.Default.Equals( a, b ) ? 0 : 1 ));
 			m_DefaultValue = default;
 			// Reference types use null to mark an empty slot; for value types every slot counts as
 			// occupied, because default cannot be told apart from a stored value.
@@ -93,7 +96,8 @@ namespace BrateRel.Shared.Core.Collections
 		[MethodImpl( MethodImplOptions.AggressiveInlining )]
 		public bool ContainsKey( int key )
 		{
-			return (key >= 0) && (key < m_BackingList.Count);
+			return (key >= 0) && (key < m_BackingList.Count)
+				&& (!m_IsItemReferenceType || (m_BackingList[key] != null));
 		}
 
 
