@@ -35,7 +35,7 @@ public class IoAndCryptoTests
         var truncated = Convert.ToBase64String(new byte[1 + 16 + 5]);
 
         Assert.Null(utility.EncryptData(" ", Id, "s"));
-        Assert.Equal(truncated, utility.DecryptData(truncated, Id, "s"));
+        Assert.Null(utility.DecryptData(truncated, Id, "s"));
         Assert.Throws<ArgumentOutOfRangeException>(() => utility.EncryptData("x", Guid.Empty, "s"));
         Assert.Throws<ArgumentNullException>(() => utility.DecryptData("x", Id, ""));
         Assert.Equal(utility.Create256BitHash("h", Id), utility.Create256BitHash("h", Id));

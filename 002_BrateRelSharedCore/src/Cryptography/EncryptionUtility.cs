@@ -277,6 +277,7 @@ namespace BrateRel.Shared.Core.Cryptography
 			catch (Exception warn)
 			{
 				logger.Warn($"Failed to decrypt data. {uniqueId}\r\n", warn);
+				decryptedValue = null;
 			}
 
 			logger.DebugFormat("DecryptData() method exit.");
