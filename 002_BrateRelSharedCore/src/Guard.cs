@@ -1198,13 +1198,12 @@ namespace BrateRel.Shared.Core
             // fails this check: with minValue 5, a value of 5 throws and 6 passes.
             if (value.CompareTo(minValue) <= 0)
             {
-                // Only formatArg1 to formatArg3 reach string.Format here. Placeholders {3} to {5}
-                // in the message would make string.Format throw FormatException, even though
-                // formatArg4 to formatArg6 are accepted as parameters.
+                // All six arguments, formatArg1 to formatArg6, reach string.Format here, so
+                // placeholders {0} to {5} in the message are filled in.
                 if (string.IsNullOrWhiteSpace(message) == false)
                 {
                     // Format the passed in message
-                    message = string.Format(message, formatArg1, formatArg2, formatArg3);
+                    message = string.Format(message, formatArg1, formatArg2, formatArg3, formatArg4, formatArg5, formatArg6);
                 }
 
                 // The fixed sentence is appended straight after the caller's formatted text, with
