@@ -36,9 +36,9 @@ namespace BrateRel.Shared.Core.IO
 
          while ( totalReadLength < length )
          {
-            // The cast to int is safe only after clamping below; with length beyond int range the
-            // cast can produce a value the clamp does not correct.
-            var remainingLength = (int)( length - totalReadLength );
+            // The remaining count is clamped to the buffer size before the cast to int, so lengths
+            // beyond int range are handled correctly.
+            var remainingLength = (int)Math.Min( length - totalReadLength, bufferSize );
 
             if ( remainingLength > bufferSize )
                remainingLength = bufferSize;
@@ -83,7 +83,7 @@ namespace BrateRel.Shared.Core.IO
 
          while ( totalReadLength < length )
          {
-            var remainingLength = (int)( length - totalReadLength );
+            var remainingLength = (int)Math.Min( length - totalReadLength, bufferSize );
 
             if ( remainingLength > bufferSize )
                remainingLength = bufferSize;
