@@ -1,5 +1,6 @@
 using log4net;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
@@ -22,7 +23,7 @@ public sealed class SemaphoreSlimFactory : ISemaphoreSlimFactory, IShutdownRequi
     #region Constructors
     private SemaphoreSlimFactory()
     {
-        m_SemaphoreSlimMap = new Dictionary<string, SemaphoreSlim>(StringComparer.Ordinal);
+        m_SemaphoreSlimMap = new ConcurrentDictionary<string, SemaphoreSlim>(StringComparer.Ordinal);
     }
     #endregion
 
