@@ -118,11 +118,11 @@ namespace SelnoRix.WebPlatform.Services.Contracts.Accounts
             var returnValue = base.ToString();
 
             // Restore the existing password if replaced
-            if (existingPassword != null) User.WebServicePassword = existingPassword;
-            // A null original password is never restored and stays as the empty string set above.
+            if (User != null) User.WebServicePassword = existingPassword;
+            // A null original password is restored as null as well.
             // Restoring runs only after base.ToString, and an exception there leaves both
             // passwords masked.
-            if (otherExistingPassword != null) OtherUser.WebServicePassword = otherExistingPassword;
+            if (OtherUser != null) OtherUser.WebServicePassword = otherExistingPassword;
             return returnValue;
         }
     }
