@@ -35,9 +35,11 @@ namespace BrateRel.Common.Security
         /// <value>The token.</value>
         [SecureProperty]
         public string Token {
-            get;
-            set;
+            get { lock (this) { return m_Token; } }
+            set { lock (this) { m_Token = value; } }
         }
+
+        private string m_Token;
         
         
 
@@ -78,9 +80,12 @@ namespace BrateRel.Common.Security
                 }
             }
 
-            // The write itself is outside the lock, so concurrent ApplyMetadata calls are not
+            // The write is done under the same lock, so concurrent ApplyMetadata calls are
             // serialized against each other.
-            metadataKeyValueMap[key] = value;
+            lock (this) {
+
+                metadataKeyValueMap[key] = value;
+            }
         }
 
         /// <summary>
@@ -92,15 +97,22 @@ namespace BrateRel.Common.Security
             
             // Token is swapped for its masked form only while the base string is built, then
             // restored; the object briefly holds the masked value during the call.
-            var previousValue = Token;
-            
-            Token = GetLoggerFriendlyTokenValue(Token);
-            
-            var toString  = base.ToString();
-            
-            Token = previousValue;
-            
-            return toString;
+            lock (this) {
+
+                var previousValue = Token;
+                
+                Token = GetLoggerFriendlyTokenValue(Token);
+                
+                try {
+
+                    var toString  = base.ToString();
+
+                    return toString;
+                } finally {
+
+                    Token = previousValue;
+                }
+            }
             
         }
 
