@@ -8,6 +8,7 @@ namespace BrateRel.Shared.Web
     using BrateRel.Shared.Core;
     using BrateRel.Shared.Core.Attributes;
     using Newtonsoft.Json;
+    using Newtonsoft.Json.Serialization;
 
     /// <summary>
     /// Custom fields travel through GetObjectData and the serialization constructor; any new
@@ -29,8 +30,53 @@ namespace BrateRel.Shared.Web
             {
                 NullValueHandling = NullValueHandling.Include,
                 Formatting = Formatting.None,
-                TypeNameHandling = TypeNameHandling.All
+                TypeNameHandling = TypeNameHandling.All,
+                SerializationBinder = new ContractTypeBinder()
             };
+
+        /// <summary>
+        /// Resolves only contract types, value types from System and generic collections of them.
+        /// </summary>
+        private sealed class ContractTypeBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                if (!IsAllowed(type))
+                {
+                    throw new JsonSerializationException("Type '" + typeName + "' is not permitted in a serialized contract.");
+                }
+
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return IsAllowed(type.GetElementType());
+                }
+
+                if (type.IsGenericType && (type.Namespace == "System.Collections.Generic" || type.Namespace == "System"))
+                {
+                    foreach (var argument in type.GetGenericArguments())
+                    {
+                        if (!IsAllowed(argument))
+                        {
+                            return false;
+                        }
+                    }
+
+                    return true;
+                }
+
+                return type.IsPrimitive
+                       || type.IsEnum
+                       || type == typeof(string)
+                       || (type.IsValueType && type.Namespace == "System")
+                       || type.Assembly == typeof(BaseContract).Assembly;
+            }
+        }
 
         public ApiResponseException(OAuthTwoErrorCode oAuthTwoErrorCode, HttpStatusCode statusCode, string selnoRixErrorCode, string errorMessage) : base(errorMessage)
         {
