@@ -225,13 +225,13 @@ namespace BrateRel.Shared.Web
                     // "Sun, 06 Nov 1994 08:49:37 GMT".
                     if (type == typeof (DateTime?))
                     {
-                        if (!DateTime.TryParseExact(first, "r", null, DateTimeStyles.None, out var result) && first != null)
+                        var parsed = DateTime.TryParseExact(first, "r", null, DateTimeStyles.None, out var result);
+                        if (!parsed && first != null)
                         {
                             s_Log.WarnFormat("GetValue: unable to parse '{0}' as DateTime.", first);
                         }
-                        // A failed parse returns DateTime.MinValue, not null, because the local is
-                        // a plain DateTime.
-                        return result;
+                        // An absent header or a failed parse returns null.
+                        return parsed ? result : (DateTime?)null;
                     }
 
                     // Any other property type is reported on the first bind of the contract, not
