@@ -566,9 +566,9 @@ namespace BrateRel.Shared.Web
 
                 await AddAuthorizationHeadersAsync(requestMessage, cancellationToken);
 
-                if (rangeLength.HasValue)
+                if (rangeLength > 0)
                 {
-                    requestMessage.Headers.Range = new RangeHeaderValue(0, rangeLength);
+                    requestMessage.Headers.Range = new RangeHeaderValue(0, rangeLength.Value - 1);
                 }
                 AddAdditionalHeaders(requestMessage.Headers);
                 SendingMessage(requestMessage);
