@@ -232,9 +232,14 @@ namespace BrateRel.Shared.Web
                 {
                     TokenSemaphore.Release();
                 }
-                // Retries by recursion with retryCount incremented, but retryCount is not checked
-                // against any limit here, so a server that keeps rejecting fresh tokens keeps this
-                // recursing.
+                // Retries once by recursion with retryCount incremented; a second rejection of a
+                // fresh token ends the request with the error.
+                if (retryCount > 0)
+                {
+                    var tokenExc = response.ToApiResponseException();
+                    Log.Warn($"The response was not successful (3). {response}", tokenExc);
+                    throw tokenExc;
+                }
                 return await ExecuteApiRequestAsyncHelper<TResponseContract>(retryCount + 1, relativeUri, httpMethod, requestData, cancellationToken);
             }
 
@@ -643,9 +648,9 @@ namespace BrateRel.Shared.Web
                         // would corrupt the output.
                         Guard.AreEqual(actualStartIndex, startIndex, nameof(actualStartIndex), "The server did not return a stream starting at the requested index.");
                         var actualEndIndex = contentRange.To.GetValueOrDefault();
-                        // actualEndIndex must be strictly greater, so a one-byte range (To equal
-                        // to From) fails this guard.
-                        Guard.IsGreaterThan(actualEndIndex, actualStartIndex, nameof(actualEndIndex));
+                        // actualEndIndex must not be less than the start; a one-byte range has To
+                        // equal to From.
+                        Guard.IsGreaterThanOrEqualTo(actualEndIndex, actualStartIndex, nameof(actualEndIndex));
 
                         // Inclusive range: From 0 and To 99 give 100 bytes.
                         expectedBytes = actualEndIndex + 1 - actualStartIndex;

@@ -80,6 +80,9 @@ namespace LanvoTro.Tests.Server
             var listed = Assert.Single((await api.GetFileRelayListingAsync(new FileRelaySearchContract { FileName = big.Name })).Files);
             using var download = new MemoryStream();
             await api.PerformFileDownloadAsync(listed, download, default);
+            using var chunked = new MemoryStream();
+            // Blocks of 833 bytes leave a last block of one byte.
+            await api.GetStreamUsingResumableAsync(chunked, listed.DownloadUrl.Replace("./", string.Empty), 2500, 833, new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(30)).Token);
             var metadata = await api.DownloadFileMetadataAsync(Guid.Parse(setup.UniqueId));
             var status = await api.GetFileProcessingStatusAsync(new FileProcessingStatusRequestContract { UniqueId = Guid.Parse(listed.UniqueId), FileType = "AgData" });
             var types = await api.GetAllowedFileTypesAsync();
@@ -88,6 +91,7 @@ namespace LanvoTro.Tests.Server
             Assert.Equal(10, setup.Size);
             Assert.Equal("logs", logs.FileName);
             Assert.Equal(File.ReadAllBytes(big.FullName), download.ToArray());
+            Assert.Equal(download.ToArray(), chunked.ToArray());
             Assert.Equal("POLYGON((0 0,1 0,1 1,0 0))", metadata.BoundingBox);
             Assert.Equal(FileProcessingStatusConstants.NO_PROCESSING, status.Status);
             Assert.Contains("Iso11783XmlZip", types.UploadFileTypes);
