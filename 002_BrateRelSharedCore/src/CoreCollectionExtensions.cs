@@ -256,10 +256,10 @@ namespace BrateRel.Shared.Core
                 yield break;
             }
 
-            int result = 0;
-            while (queue.Count > 0 && result < count)
+            int dequeuedCount = 0;
+            while (queue.Count > 0 && dequeuedCount < count)
             {
-                result++;
+                dequeuedCount++;
                 yield return queue.Dequeue();
             }
         }
@@ -364,13 +364,13 @@ namespace BrateRel.Shared.Core
         {
             Guard.IsNotNull(set, nameof(set));
 
-            bool hadCount = false;
+            bool anyAdded = false;
             foreach (var item in items.EmptyIfNull())
             {
-                hadCount = set.Add(item) || hadCount;
+                anyAdded = set.Add(item) || anyAdded;
             }
 
-            return hadCount;
+            return anyAdded;
         }
 
         public static bool CollectionSequenceEqual<TItem>(

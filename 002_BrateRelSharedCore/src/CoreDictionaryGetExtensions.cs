@@ -195,24 +195,24 @@ namespace BrateRel.Shared.Core
                     return "NULL";
                 }
 
-                if (!(key is string key1))
+                if (!(key is string stringKey))
                 {
                     return key.ToString();
                 }
 
                 // Empty and whitespace strings get labels so they stay visible inside error
                 // messages.
-                if (string.Empty.Equals(key1))
+                if (string.Empty.Equals(stringKey))
                 {
                     return "EMPTY-STRING";
                 }
 
-                if (string.IsNullOrWhiteSpace(key1))
+                if (string.IsNullOrWhiteSpace(stringKey))
                 {
                     return "WHITE-SPACE";
                 }
 
-                return key1;
+                return stringKey;
             }
             catch (Exception)
             {

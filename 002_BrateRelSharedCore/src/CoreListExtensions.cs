@@ -125,10 +125,10 @@ namespace BrateRel.Shared.Core
          {
             return default(TValue);
          }
-         // Despite the name this holds the last index: for 5 items it is 4.
-         int itemCount = items.Count - 1;
-         TValue value = items[itemCount];
-         items.RemoveAt(itemCount);
+         // The last index: for 5 items it is 4.
+         int lastIndex = items.Count - 1;
+         TValue value = items[lastIndex];
+         items.RemoveAt(lastIndex);
          return value;
       }
       
@@ -164,8 +164,8 @@ namespace BrateRel.Shared.Core
             yield break;
          }
          // The last index, so a 3-item list yields indices 2, 1 and 0.
-         int toEnumerateCount = toEnumerate.Count - 1;
-         for (int i = toEnumerateCount; i >= 0; i--)
+         int lastIndex = toEnumerate.Count - 1;
+         for (int i = lastIndex; i >= 0; i--)
          {
             yield return toEnumerate[i];
          }

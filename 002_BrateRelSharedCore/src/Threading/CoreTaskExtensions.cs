@@ -135,8 +135,8 @@ public static class CoreTaskExtensions
                         innerException = exception;
                     }
 
-                    TInput outputResults = runManyData.InputValue;
-                    postResultProcessMethod.Invoke(outputResults, innerException);
+                    TInput inputValue = runManyData.InputValue;
+                    postResultProcessMethod.Invoke(inputValue, innerException);
                 }
                 else
                 {
