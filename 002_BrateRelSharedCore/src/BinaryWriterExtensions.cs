@@ -16,8 +16,7 @@ namespace BrateRel.Shared.Core
         /// </summary>
         public static void Write(this BinaryWriter writer, DateTime date)
         {
-            string val = date.ToIso8601();
-            writer.Write(val);
+            writer.Write(date.ToIso8601());
         }
 
         public static void WriteTicks(this BinaryWriter writer, DateTime date)

@@ -162,8 +162,7 @@ namespace BrateRel.Shared.Core
          // first MoveNext.
          foreach (TItem item in items.EmptyIfNull())
          {
-            TValue newlyCreatedItem = transformationFunction(item, index);
-            yield return newlyCreatedItem;
+            yield return transformationFunction(item, index);
             index++;
          }
       }

@@ -48,8 +48,7 @@ namespace BrateRel.Shared.Core
         /// </summary>
         public bool ContainsInclusive(int value)
         {
-            var containsInclusive = (Minimum <= value) && (value <= Maximum);
-            return containsInclusive;
+            return (Minimum <= value) && (value <= Maximum);
         }
 
         #endregion Methods

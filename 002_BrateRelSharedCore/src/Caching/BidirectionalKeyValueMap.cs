@@ -119,8 +119,7 @@ namespace BrateRel.Shared.Core.Caching
 
         private CacheItem GetValueCacheItemFromKey( TKey key )
         {
-            var value = m_GetValueFromKeyFunction( key );
-            return new CacheItem(key, value);
+            return new CacheItem(key, m_GetValueFromKeyFunction( key ));
         }
 
         private CacheItem GetKeyCacheItemFromValue( TValue value )

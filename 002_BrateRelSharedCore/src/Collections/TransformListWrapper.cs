@@ -144,8 +144,7 @@ namespace BrateRel.Shared.Core.Collections
 		{
 			foreach( var value in m_ItemList )
 			{
-				var ret = m_TransformationFunction( value );
-				yield return ret;
+				yield return m_TransformationFunction( value );
 			}
 		}
 

@@ -339,8 +339,7 @@ namespace BrateRel.Shared.Core.Cryptography
 			byte[] saltBytes = uniqueId.ToByteArray();
 			using (var keyGen = new Rfc2898DeriveBytes(keyPasswordGenerator.ToString(), saltBytes, KEY_DERIVATION_ITERATIONS))
 			{
-				byte[] bytes = keyGen.GetBytes(32);
-				return (bytes);
+				return keyGen.GetBytes(32);
 			}
 		}//end Generate256BitEncryptionKey()
 
