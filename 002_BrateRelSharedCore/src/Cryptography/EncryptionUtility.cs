@@ -214,7 +214,7 @@ namespace BrateRel.Shared.Core.Cryptography
 			byte encryptionVersion = base64Bytes[0];
 			var encryptionVector = new byte[ENCRYPTION_VECTOR_SIZE];
 			Array.Copy(base64Bytes, VERSION_SIZE, encryptionVector, 0, ENCRYPTION_VECTOR_SIZE);
-			const int BYTE_OFFSET = sizeof(byte) + ENCRYPTION_VECTOR_SIZE;
+			const int BYTE_OFFSET = VERSION_SIZE + ENCRYPTION_VECTOR_SIZE;
 
 			var decryptedValue = toDecrypt;
 			try
