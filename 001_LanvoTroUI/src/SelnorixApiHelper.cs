@@ -265,12 +265,12 @@ namespace LanvoTro.UI
             // With a count of 2 there are at most two parts, so the environment is the text before
             // the first separator and the user name is the text after it. For "qa/jsmith" the
             // environment is "qa" and the user name is "jsmith".
-            var spaceSplit = environmentNameAndUsername.Split(directorySeparatorChars, 2);
+            var separatorSplit = environmentNameAndUsername.Split(directorySeparatorChars, 2);
             string environment = null, username = environmentNameAndUsername.Split(directorySeparatorChars, 2).LastOrDefault()?.Trim();
             // A name with no separator has no environment, so GetBaseUrl falls back to Production.
-            if (spaceSplit.Length > 1)
+            if (separatorSplit.Length > 1)
             {
-                environment = spaceSplit[spaceSplit.Length - 2]?.Trim();
+                environment = separatorSplit[separatorSplit.Length - 2]?.Trim();
             }
 
             BaseUrl = GetBaseUrl(environment, out bool hasEnvironmentPrefix);
@@ -350,8 +350,8 @@ namespace LanvoTro.UI
                 )
             {
                 Environment = SelnoRixEnvironment.Local;
-                var slashPosition = environmentName.IndexOf("-", StringComparison.InvariantCulture) + 1;
-                return "http://" + environmentName.Substring(slashPosition) + "/SelnoRix.WebPlatform.Services.Web";
+                var hostStartPosition = environmentName.IndexOf("-", StringComparison.InvariantCulture) + 1;
+                return "http://" + environmentName.Substring(hostStartPosition) + "/SelnoRix.WebPlatform.Services.Web";
             }
 
             // An unknown name is treated as though no prefix were given. The caller then keeps the
@@ -415,11 +415,11 @@ namespace LanvoTro.UI
             s_Log.Debug("GetAuthenticationUri entry");
             // Throws unless RequestAuthorizationCode has succeeded at least once on this instance.
             Guard.IsTrue(!string.IsNullOrEmpty(m_AuthorizationCode));
-            var saq = BaseUrl + "/OpenAuth/TokenAuthorize?authorizationCode=" + m_AuthorizationCode;
+            var authenticationUri = BaseUrl + "/OpenAuth/TokenAuthorize?authorizationCode=" + m_AuthorizationCode;
             // Only the URL without the query string is logged, so the authorization code stays out
             // of the logs.
             s_Log.DebugFormat("GetAuthenticationUri exit: {0}", BaseUrl + "/OpenAuth/TokenAuthorize");
-            return saq;
+            return authenticationUri;
         }
         #endregion
 

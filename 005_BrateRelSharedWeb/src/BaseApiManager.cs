@@ -273,11 +273,11 @@ namespace BrateRel.Shared.Web
                     if (response.StatusCode == HttpStatusCode.NoContent)
                     {
                         responseContract = new TResponseContract();
-                        if (responseContract is ErrorContract isStandard)
+                        if (responseContract is ErrorContract noContentErrorContract)
                         {
-                            isStandard.IsError = false;
-                            isStandard.HttpStatusCode = (int)HttpStatusCode.NoContent;
-                            isStandard.OAuthTwoErrorCode = OAuthTwoErrorCode.None;
+                            noContentErrorContract.IsError = false;
+                            noContentErrorContract.HttpStatusCode = (int)HttpStatusCode.NoContent;
+                            noContentErrorContract.OAuthTwoErrorCode = OAuthTwoErrorCode.None;
                         }
                     }
                     // If we have a failure status (400 or 500 class), there may be two issues...

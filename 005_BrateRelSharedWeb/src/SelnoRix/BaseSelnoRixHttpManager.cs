@@ -180,19 +180,19 @@ namespace BrateRel.Shared.Web.SelnoRix
                 }
             }
 
-            var testMessage = new HttpRequestMessage(method, pathToThePage.ToString());
+            var requestMessage = new HttpRequestMessage(method, pathToThePage.ToString());
 
             //See comment above. Conditionally set the content based on if we're using this request to GET / POST.
             if (hasNameValuePairs && !areBeingSentAsQueryString)
             {
-                testMessage.Content = new FormUrlEncodedContent(nameValuePairs);
+                requestMessage.Content = new FormUrlEncodedContent(nameValuePairs);
             }
 
-            testMessage.Headers.Accept.Clear();
+            requestMessage.Headers.Accept.Clear();
             // Parse throws if accept is not a valid media type.
-            testMessage.Headers.Accept.Add(System.Net.Http.Headers.MediaTypeWithQualityHeaderValue.Parse(accept));
+            requestMessage.Headers.Accept.Add(System.Net.Http.Headers.MediaTypeWithQualityHeaderValue.Parse(accept));
 
-            return testMessage;
+            return requestMessage;
         }
 
         /// <summary>
@@ -225,10 +225,10 @@ namespace BrateRel.Shared.Web.SelnoRix
 
         public async Task<TData> PostStringAsync<TData>(string relativeUri, string payload, CancellationToken cancellationToken)
         {
-            var testMessage = GetHttpPostRequestMessage(relativeUri, JSON_MEDIA_TYPE, payload);
+            var requestMessage = GetHttpPostRequestMessage(relativeUri, JSON_MEDIA_TYPE, payload);
             // Replies are expected inside a {"data": ...} envelope; a null envelope, which happens
             // on an empty body, fails the guard.
-            var wrapper = JsonConvert.DeserializeObject<AjaxContractWrapper<TData>>(await GetContentHelperAsync(testMessage, cancellationToken));
+            var wrapper = JsonConvert.DeserializeObject<AjaxContractWrapper<TData>>(await GetContentHelperAsync(requestMessage, cancellationToken));
             Guard.IsNotNull(wrapper, nameof(wrapper));
             return wrapper.Data;
         }

@@ -1134,9 +1134,9 @@ namespace BrateRel.Shared.Web.SelnoRix
                 var startPosition = writeAbleStream.Position;
 
                 // re-align the requestStream here. We cannot guarantee that the provided write stream will be at position 0.
-                using (var readAbleAstream = await httpContent.ReadAsStreamAsync())
+                using (var readableStream = await httpContent.ReadAsStreamAsync())
                 {
-                    readAbleAstream.CopyTo(writeAbleStream);
+                    readableStream.CopyTo(writeAbleStream);
                 }
 
                 // The byte count actually copied is compared with the Content-Range span. This
