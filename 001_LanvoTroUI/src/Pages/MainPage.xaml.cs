@@ -269,8 +269,7 @@ namespace LanvoTro.UI.Pages
         {
             // The JSON round trip returns only JSON-representable data; functions and undefined
             // fields are dropped.
-            var ret = await webView.EvaluateJavaScriptAsync(@"JSON.parse(JSON.stringify(" + js + @"))");
-            return ret;
+            return await webView.EvaluateJavaScriptAsync(@"JSON.parse(JSON.stringify(" + js + @"))");
         }
 
         private void OnNavigated(object sender, WebNavigatedEventArgs e)

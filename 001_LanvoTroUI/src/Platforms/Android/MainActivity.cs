@@ -557,7 +557,7 @@ namespace LanvoTro.UI.Platforms.Android
         {
             Guard.IsNotNull(loc, nameof(loc));
 
-            var location = new SelnoRixLocation(loc.Latitude, loc.Longitude)
+            return new SelnoRixLocation(loc.Latitude, loc.Longitude)
             {
                 Speed = loc.Speed,
                 Heading = loc.Bearing * 2.0 * Math.PI / 360.0,
@@ -566,8 +566,6 @@ namespace LanvoTro.UI.Platforms.Android
                 VerticalAccuracy = null,
                 Timestamp = loc.Time,
             };
-
-            return location;
         }
 
         private void SafelyHandleInjectionOfLastKnownLocation(String parentMethod)
