@@ -15,7 +15,6 @@ using BrateRel.Shared.Core.Attributes;
 using BrateRel.Shared.Core.Events;
 using BrateRel.Shared.Web.SelnoRix;
 using Newtonsoft.Json;
-using JsonContractAttribute = Newtonsoft.Json.JsonObjectAttribute;
 using log4net;
 
 namespace BrateRel.Shared.Web
@@ -54,7 +53,7 @@ namespace BrateRel.Shared.Web
             return null;
         }
 
-        [JsonContract(
+        [JsonObject(
 #if DOTNETCORE
             MemberSerialization = Newtonsoft.Json.MemberSerialization.OptIn
 #else
