@@ -101,11 +101,11 @@ namespace SelnoRix.WebPlatform.Services.Contracts
                     //
                     // Determine if the underlying type of the property is a string or is a primitive
                     //
-                    var properytType = propertyInfo.PropertyType;
-                    if (!properytType.IsPrimitive &&
-                        properytType != typeof (DateTime) &&
-                        properytType != typeof (DateTime?) &&
-                        properytType != typeof (string))
+                    var propertyType = propertyInfo.PropertyType;
+                    if (!propertyType.IsPrimitive &&
+                        propertyType != typeof (DateTime) &&
+                        propertyType != typeof (DateTime?) &&
+                        propertyType != typeof (string))
                     {
                         return false;
                     }

@@ -48,10 +48,10 @@ namespace SelnoRix.WebPlatform.Services.Contracts.Security
             // The code is hidden for the duration of the base JSON dump and then restored. The
             // instance is mutated in the meantime, so it must not be read concurrently during this
             // call.
-            var securePassword = AuthorizationCode;
+            var authorizationCode = AuthorizationCode;
             AuthorizationCode = "********";
             var returnValue = base.ToString();
-            AuthorizationCode = securePassword;
+            AuthorizationCode = authorizationCode;
             return returnValue;
         }
     }
