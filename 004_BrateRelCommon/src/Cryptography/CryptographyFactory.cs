@@ -29,8 +29,7 @@ namespace BrateRel.Common.Cryptography
 
             // 32 bytes encode to a 44-character Base64 string that ends with one padding
             // character.
-            var hmacKeyAsBase64 = Convert.ToBase64String(hmacKey);
-            return hmacKeyAsBase64;
+            return Convert.ToBase64String(hmacKey);
         }
 
         //https://security.stackexchange.com/questions/120494/what-size-shared-key-should-i-use-for-symmetric-key-hmac-authentication
@@ -46,8 +45,7 @@ namespace BrateRel.Common.Cryptography
 
             // 64 bytes encode to an 88-character Base64 string that ends with two padding
             // characters.
-            var hmacKeyAsBase64 = Convert.ToBase64String(hmacKey);
-            return hmacKeyAsBase64;
+            return Convert.ToBase64String(hmacKey);
         }
 
     }

@@ -19,18 +19,15 @@ namespace BrateRel.Common.Database
             // of the ones below.
             if (tType == typeof(DateTime))
             {
-                var dtu = GetUtcDateTime(record, columnName);
-                return (TResult)(object)dtu;
+                return (TResult)(object)GetUtcDateTime(record, columnName);
             }
             if (tType == typeof(DateTime?))
             {
-                var dtu = GetNullableUtcDateTime(record, columnName);
-                return (TResult)(object)dtu;
+                return (TResult)(object)GetNullableUtcDateTime(record, columnName);
             }
             if (tType == typeof(double))
             {
-                var val = GetDouble(record, columnName);
-                return (TResult)(object)val;
+                return (TResult)(object)GetDouble(record, columnName);
             }
 
             var iOrdinal = record.GetOrdinal(columnName);
@@ -65,8 +62,7 @@ namespace BrateRel.Common.Database
             // handle booleans
             if ((tType == typeof(bool) || tType == typeof(bool?)) && tRet is long)
             {
-                long loc = (long)tRet;
-                tRet = loc != 0;
+                tRet = (long)tRet != 0;
             }
             // handle 32 bit only ints
             if ((tType == typeof(int) || tType == typeof(int?)) && tRet is long)
@@ -77,8 +73,7 @@ namespace BrateRel.Common.Database
             // Reinterprets the bits, so a negative long such as -1 becomes ulong.MaxValue.
             if (tType == typeof(ulong) && tRet is long)
             {
-                var l = (long)tRet;
-                tRet = (ulong)l;
+                tRet = (ulong)(long)tRet;
             }
 
 

@@ -83,8 +83,7 @@ namespace BrateRel.Common.Database
             if (database.IsEnterpriseDatabase)
             {
                 //Note: Since the microsoft db enum does not support long we must cast to long and hope for the beste
-                var longedValue = (long)value;
-                database.AddInParameter(cmd, name, DbType.Int64, longedValue);
+                database.AddInParameter(cmd, name, DbType.Int64, (long)value);
             }
             else
             {

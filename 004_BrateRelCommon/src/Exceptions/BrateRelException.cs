@@ -45,8 +45,7 @@ namespace BrateRel.Common.Exceptions
             // the code.
             base.GetObjectData(info, context);
 
-            var errorCode = (int)ErrorCode;
-            info.AddValue(ERROR_CODE_SERIALIZATION_KEY, errorCode);
+            info.AddValue(ERROR_CODE_SERIALIZATION_KEY, (int)ErrorCode);
         }
     }
 }

@@ -105,9 +105,7 @@ namespace BrateRel.Common.Security
                 
                 try {
 
-                    var toString  = base.ToString();
-
-                    return toString;
+                    return base.ToString();
                 } finally {
 
                     Token = previousValue;
