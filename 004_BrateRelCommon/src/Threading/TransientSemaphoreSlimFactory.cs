@@ -9,7 +9,7 @@ namespace BrateRel.Common.Threading
 {
     /// <summary>
         /// Responsible for managing a cache of semaphore slims that have no past or future corresponding managed storage. This class is meant to be used as a supporting role to ensure thread safety 
-        /// around external resources such as managed CosmonDb instances.  Internally this class will self monitor for inactive cache entries and discard them.
+        /// around external resources such as managed CosmosDb instances.  Internally this class will self monitor for inactive cache entries and discard them.
         /// </summary>
         public class TransientSemaphoreSlimFactory : BaseModel, ITransientSemaphoreSlimFactory, IShutdownRequired, IMaintenanceRequired
         {
