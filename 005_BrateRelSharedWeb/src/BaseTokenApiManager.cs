@@ -233,14 +233,11 @@ namespace BrateRel.Shared.Web
                     TokenSemaphore.Release();
                 }
                 // Retries once by recursion with retryCount incremented; a second rejection of a
-                // fresh token ends the request with the error.
-                if (retryCount > 0)
+                // fresh token ends the request with the error below.
+                if (retryCount == 0)
                 {
-                    var tokenExc = response.ToApiResponseException();
-                    Log.Warn($"The response was not successful (3). {response}", tokenExc);
-                    throw tokenExc;
+                    return await ExecuteApiRequestAsyncHelper<TResponseContract>(retryCount + 1, relativeUri, httpMethod, requestData, cancellationToken);
                 }
-                return await ExecuteApiRequestAsyncHelper<TResponseContract>(retryCount + 1, relativeUri, httpMethod, requestData, cancellationToken);
             }
 
             if (response.IsError)
