@@ -40,9 +40,6 @@ namespace BrateRel.Shared.Core.IO
             // beyond int range are handled correctly.
             var remainingLength = (int)Math.Min( length - totalReadLength, bufferSize );
 
-            if ( remainingLength > bufferSize )
-               remainingLength = bufferSize;
-
             var readCount = inStream.Read( buffer, 0, remainingLength );
 
             // Zero means end of stream before length was reached.
@@ -84,9 +81,6 @@ namespace BrateRel.Shared.Core.IO
          while ( totalReadLength < length )
          {
             var remainingLength = (int)Math.Min( length - totalReadLength, bufferSize );
-
-            if ( remainingLength > bufferSize )
-               remainingLength = bufferSize;
 
             var readCount = await inStream.ReadAsync( buffer, 0, remainingLength );
 
