@@ -150,10 +150,9 @@ namespace BrateRel.Shared.Core.Collections
 
 			bool returnValue = false;
 			if ( ContainsKey( key ) ) {
-				TItem existentValue = m_BackingList[key];
-				// For value types removal always reports true and writes default back into the
-				// slot, which stays counted.
-				returnValue = !m_IsItemReferenceType || (existentValue != null);
+				// ContainsKey has seen an item; for value types removal always reports true and
+				// writes default back into the slot, which stays counted.
+				returnValue = true;
 
 				m_BackingList[key] = m_DefaultValue;
 			}
@@ -179,7 +178,7 @@ namespace BrateRel.Shared.Core.Collections
 				value = m_BackingList[key];
 				// For value types any in-range key succeeds, even when the slot holds only the
 				// padding default.
-				returnValue = !m_IsItemReferenceType || (value != null);
+				returnValue = true;
 			}
 
 			return returnValue;
