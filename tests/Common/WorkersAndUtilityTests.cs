@@ -99,12 +99,14 @@ namespace LanvoTro.Tests.Common
         }
 
         [Fact]
-        public void Office_time_is_central_for_utc_and_unchanged_otherwise()
+        public void Office_time_is_central_for_utc_and_unmarked_times_and_unchanged_for_local()
         {
             var manager = new Manager();
             var unmarked = new DateTime(2024, 1, 15, 18, 0, 0);
             Assert.Equal(new DateTime(2024, 1, 15, 12, 0, 0), manager.ConvertUtcTimeToOfficeTime(DateTime.SpecifyKind(unmarked, DateTimeKind.Utc)));
-            Assert.Equal(unmarked, manager.ConvertUtcTimeToOfficeTime(unmarked));
+            Assert.Equal(new DateTime(2024, 1, 15, 12, 0, 0), manager.ConvertUtcTimeToOfficeTime(unmarked));
+            var local = DateTime.SpecifyKind(unmarked, DateTimeKind.Local);
+            Assert.Equal(local, manager.ConvertUtcTimeToOfficeTime(local));
         }
 
         [Theory]

@@ -17,9 +17,8 @@ namespace BrateRel.Common.Services.TimeZone {
         /// <returns></returns>
         public DateTime ConvertUtcTimeToOfficeTime(DateTime utcTime) {
             
-            // Only times marked Utc are converted; Local and Unspecified values come back
-            // unchanged, so a caller passing an unmarked UTC value gets no shift.
-            if (utcTime.Kind == DateTimeKind.Utc) {
+            // Utc and unmarked (Unspecified) times are taken as UTC and converted; Local values come back unchanged.
+            if (utcTime.Kind != DateTimeKind.Local) {
                 
                 return TimeZoneInfo.ConvertTimeFromUtc(utcTime, OfficeTimeZone);
             }
